@@ -99,7 +99,7 @@ namespace Pannello
 
             try
             {
-                COM.Open();
+                rbOn.Checked = true;
             }
             catch
             {
@@ -126,7 +126,6 @@ namespace Pannello
             rbLinea1.Checked = true;
 
             cbScheda.SelectedIndex = 0;
-            rbOn.Checked = true;
 
             rbLinea2.CheckedChanged += ConfigCheckedChanged;
             rbLinea1.CheckedChanged += ConfigCheckedChanged;
