@@ -89,14 +89,14 @@ namespace S040Configurazione.UserControls
           if (dispositivo.NumZona == zona.NumZonaDispositivo)
           {
             item = new ListBoxItem();
-            item.Content = dispositivo.NumDispositivo.ToString() + " - " + this.FindResource("TDispositivo" + (int)dispositivo.TDispositivo);
+            item.Content = dispositivo.NumDispositivo.ToString() + " - " + this.FindResource("TDispositivo" + Array.IndexOf(Enum.GetValues(typeof(TipoDispositivo)), dispositivo.TDispositivo));
             item.Tag = dispositivo.NumDispositivo;
             this.lbDispositiviZona.Items.Add(item);
           }
           else if (dispositivo.NumZona == 0)
           {
             item = new ListBoxItem();
-            item.Content = dispositivo.NumDispositivo.ToString() + " - " + this.FindResource("TDispositivo" + (int)dispositivo.TDispositivo);
+            item.Content = dispositivo.NumDispositivo.ToString() + " - " + this.FindResource("TDispositivo" + Array.IndexOf(Enum.GetValues(typeof(TipoDispositivo)), dispositivo.TDispositivo));
             item.Tag = dispositivo.NumDispositivo;
             this.lbDispositiviNoZona.Items.Add(item);
           }
