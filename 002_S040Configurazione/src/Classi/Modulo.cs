@@ -194,7 +194,7 @@ namespace S040Configurazione.Classi
             int v2 = 0;
             // Both parts go out as single characters offset from '0'. The parser rebuilds the
             // seconds with GetSecFromMinSec from the same two positions.
-            Globals.GetMinSecFromSec(ritardoAttivazione, out v1, out v2);
+            Globals.GetMinSecFromSec(ritardoAttivazione, ref v1, ref v2);
             mess += ((char)(v1 + 48)).ToString();
             mess += ((char)(v2 + 48)).ToString();
             // The flag is inverted on the wire: '0' means enabled.

@@ -145,11 +145,11 @@ namespace S040Configurazione.Classi
             // The relay number, wired formula and line are single characters offset from '0', so
             // each must be 0-9 to remain a digit.
             mess = "(" + nomeScheda + "DPBR" + ((char)(48 + numRele));
-            Globals.GetMinSecFromSec(tempoT1, out m, out s);
+            Globals.GetMinSecFromSec(tempoT1, ref m, ref s);
             mess += ((char)(48 + m)).ToString() + ((char)(48 + s)).ToString();
-            Globals.GetMinSecFromSec(durataT2, out m, out s);
+            Globals.GetMinSecFromSec(durataT2, ref m, ref s);
             mess += ((char)(48 + m)).ToString() + ((char)(48 + s)).ToString();
-            Globals.GetMinSecFromSec(durataT3, out m, out s);
+            Globals.GetMinSecFromSec(durataT3, ref m, ref s);
             mess += ((char)(48 + m)).ToString() + ((char)(48 + s)).ToString();
 
             // The counter, formula and zone take two digits each, so they must be 0-99.

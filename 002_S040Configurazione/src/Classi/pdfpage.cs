@@ -151,7 +151,7 @@ namespace S040Configurazione.Classi
 		        cb.BeginText();
                 cb.SetTextMatrix(doc.Left, pos);
                 cb.SetFontAndSize(helv, 8);
-                cb.SetColorFill(Color.GRAY);
+                cb.SetColorFill(BaseColor.Gray);
                 cb.ShowText(text);
                 cb.EndText();
                 // The total is filled only at close, so every page shows the same template with

@@ -679,10 +679,10 @@ namespace S040Configurazione.UserControls
                     iTextSharp.text.Table dttMisure = new iTextSharp.text.Table(14);
 
                     //andiamo a fissare le caratteristiche della tabella dei dispositivi
-                    dttMisure.WidthPercentage = 100;
+                    dttMisure.Width = 100;
                     dttMisure.Spacing = 1f;
                     dttMisure.Padding = 1f;
-                    dttMisure.BorderColor = iTextSharp.text.Color.BLACK;
+                    dttMisure.BorderColor = iTextSharp.text.BaseColor.Black;
                     dttMisure.SetWidths(wsizesMisure);
 
                     //allineamento di default delle celle = a sinistra

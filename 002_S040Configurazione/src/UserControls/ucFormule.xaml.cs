@@ -258,9 +258,9 @@ namespace S040Configurazione.UserControls
 
                     if (scheda != null)
                     {
-                        // include0 keeps zone 0 in the list, matching the 0 written when the line
+                        // numeroInCombo keeps zone 0 in the list, matching the 0 written when the line
                         // or module changes.
-                        List<ComboBoxItem> lstC = Globals.GetZones(scheda, ef.Linea, include0: true);
+                        List<ComboBoxItem> lstC = Globals.GetZones(scheda, ef.Linea, numeroInCombo: true);
                         cbi = lstC.Find(p => (int)p.Content == ef.Zona);
                         ComboBoxZona.ItemsSource = lstC;
                     }

@@ -251,13 +251,13 @@ namespace S040Configurazione.UserControls
                                 ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.NA;
                                 break;
                             case S040Configurazione.Classi.ModelloModulo.R010I:
-                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.iR010I;
+                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.Ingresso;
                                 break;
                             case S040Configurazione.Classi.ModelloModulo.R010U:
-                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.uR010I;
+                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.Uscita;
                                 break;
                             case S040Configurazione.Classi.ModelloModulo.R010IU:
-                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.iR010Iu;
+                                ((Modulo)e.Row.Item).TModulo = m.TModulo = TipoModulo.IngressoUscita;
                                 break;
                         }
                     }
@@ -440,10 +440,10 @@ namespace S040Configurazione.UserControls
                     // page width.
                     int[] tWidth = new int[] { 3, 5, 6, 5, 4, 4, 6, 6, 6, 6, 6 };
                     iTextSharp.text.Table t = new iTextSharp.text.Table(11);
-                    t.WidthPercentage = 100;
+                    t.Width = 100;
                     t.Spacing = 1;
                     t.Padding = 1;
-                    t.BorderColor = iTextSharp.text.Color.BLACK;
+                    t.BorderColor = iTextSharp.text.BaseColor.Black;
                     t.SetWidths(tWidth);
                     t.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     t.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

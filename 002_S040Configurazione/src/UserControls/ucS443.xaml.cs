@@ -556,10 +556,10 @@ namespace S040Configurazione.UserControls
                     int[] widths = new int[] { 3, 3, 3, 3, 3, 10, 9, 3, 3, 17 };
 
                     Table table1 = new Table(10);
-                    table1.WidthPercentage = 100;
+                    table1.Width = 100;
                     table1.Spacing = 1;
                     table1.Padding = 1;
-                    table1.BorderColor = iTextSharp.text.Color.BLACK;
+                    table1.BorderColor = iTextSharp.text.BaseColor.Black;
                     table1.SetWidths(widths);
                     table1.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     table1.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

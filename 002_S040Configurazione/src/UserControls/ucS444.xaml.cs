@@ -10,6 +10,7 @@ using S040Configurazione.Classi;
 using S040Configurazione.Forms;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
+using Paragraph = iTextSharp.text.Paragraph;
 using S040Configurazione.UserControls;
 using S040Configurazione.UserControls.Scheda_4x2;
 
@@ -157,7 +158,7 @@ namespace S040Configurazione.UserControls
                 cmbTipoAttuatore.ItemsSource = items;
 
                 // None is not in the list, so it falls back to the first entry.
-                if (scheda.TAttuatori == TipoAttuatori.None)
+                if (scheda.TAttuatori == TipoAttuatori.NA)
                 {
                     cmbTipoAttuatore.SelectedIndex = 0;
                 }
@@ -243,7 +244,7 @@ namespace S040Configurazione.UserControls
                 }
                 cmbStop.ItemsSource = itemsStop;
 
-                if (scheda.MSTOP == ModalitaStop.None)
+                if (scheda.MSTOP == ModalitaStop.NA)
                 {
                     cmbStop.SelectedIndex = 0;
                 }
@@ -296,9 +297,9 @@ namespace S040Configurazione.UserControls
             {
                 if (cmbTipoAttuatore.SelectedItem != null)
                 {
-                    // The evacuation time panel is shown only for Pompa. Its box is still
+                    // The evacuation time panel is shown only for Elettroesplodenti. Its box is still
                     // validated and saved when hidden.
-                    if ((TipoAttuatori)((ComboBoxItem)cmbTipoAttuatore.SelectedItem).Tag == TipoAttuatori.Pompa)
+                    if ((TipoAttuatori)((ComboBoxItem)cmbTipoAttuatore.SelectedItem).Tag == TipoAttuatori.Elettroesplodenti)
                     {
                         pnlElettroesplodenti.Visibility = Visibility.Visible;
                     }
@@ -626,7 +627,7 @@ namespace S040Configurazione.UserControls
                 // This writes back to the card, not just to the printout: a None type becomes
                 // Elettrovalvole. Every type other than Elettrovalvole prints the evacuation time
                 // instead of the valve times.
-                if (scheda.TAttuatori == TipoAttuatori.None)
+                if (scheda.TAttuatori == TipoAttuatori.NA)
                 {
                     scheda.TAttuatori = TipoAttuatori.Elettrovalvole;
                 }

@@ -109,12 +109,12 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                Forms.SaveFileDialog savefile = new Forms.SaveFileDialog();
+                Forms::SaveFileDialog savefile = new Forms::SaveFileDialog();
                 // The default name ends in day-month-year then hour-minute-second, so two prints a
                 // second apart get different files.
                 Globals.Stampa(ref savefile, "S448-" + System.DateTime.Now.ToString("dd-MM-yyyy-HHmmss") + ".pdf");
                 Process P = new Process();
-                if (savefile.ShowDialog() == Forms.DialogResult.OK)
+                if (savefile.ShowDialog() == Forms::DialogResult.OK)
                 {
                     try
                     {
@@ -296,10 +296,10 @@ namespace S040Configurazione.UserControls
                     // 61% of the page width.
                     int[] widths = new int[] { 3, 4, 35, 15 };
                     Table tbl = new Table(4);
-                    tbl.WidthPercentage = 100;
+                    tbl.Width = 100;
                     tbl.Spacing = 1;
                     tbl.Padding = 1;
-                    tbl.BorderColor = iTextSharp.text.Color.BLACK;
+                    tbl.BorderColor = iTextSharp.text.BaseColor.Black;
                     tbl.SetWidths(widths);
                     tbl.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     tbl.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

@@ -464,10 +464,10 @@ namespace S040Configurazione.UserControls
                     // 30% of the width. Abilitato and Descrizione are not printed.
                     int[] colsWidths = { 3, 3, 3, 3, 3, 10, 9, 3, 3, 17 };
                     var Tabella1 = new iTextSharp.text.Table(10);
-                    Tabella1.WidthPercentage = 100;
+                    Tabella1.Width = 100;
                     Tabella1.Spacing = 1;
                     Tabella1.Padding = 1;
-                    Tabella1.BorderColor = iTextSharp.text.Color.BLACK;
+                    Tabella1.BorderColor = iTextSharp.text.BaseColor.Black;
                     Tabella1.SetWidths(colsWidths);
                     Tabella1.DefaultHorizontalAlignment = iTextSharp.text.Cell.ALIGN_LEFT;
                     Tabella1.DefaultVerticalAlignment = iTextSharp.text.Cell.ALIGN_MIDDLE;

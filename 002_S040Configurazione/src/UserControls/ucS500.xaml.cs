@@ -353,10 +353,10 @@ namespace S040Configurazione.UserControls
                 {
                     int[] widths = new int[] { 3, 4, 35, 15 };
                     Table table = new Table(4);
-                    table.WidthPercentage = 100;
+                    table.Width = 100;
                     table.Spacing = 1;
                     table.Padding = 1;
-                    table.BorderColor = iTextSharp.text.Color.BLACK;
+                    table.BorderColor = iTextSharp.text.BaseColor.Black;
                     table.SetWidths(widths);
                     table.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     table.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

@@ -656,10 +656,10 @@ namespace S040Configurazione.UserControls
 
                     Table tabella = new Table(2);
 
-                    tabella.WidthPercentage = 100;
+                    tabella.Width = 100;
                     tabella.Spacing = 1f;
                     tabella.Padding = 1f;
-                    tabella.BorderColor = iTextSharp.text.Color.BLACK;
+                    tabella.BorderColor = iTextSharp.text.BaseColor.Black;
                     tabella.SetWidths(widths);
                     tabella.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     tabella.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

@@ -243,10 +243,10 @@ namespace S040Configurazione.UserControls
                                 s.TSensore = ((Sensore)e.Row.Item).TSensore = 0;
                                 break;
                             case ModelloSensore.R102:
-                                s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.FotoelettricaCorsa;
+                                s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.Automatico;
                                 break;
                             case ModelloSensore.R104:
-                                s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.PressostatoPneumDinamico;
+                                s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.FiammaIR;
 
                                 break;
                         }
@@ -371,10 +371,10 @@ namespace S040Configurazione.UserControls
                     // Titolazione gets 18/57, about 32%.
                     int[] widths = new int[] { 3, 4, 18, 16, 16 };
                     Table tSensori = new Table(5);
-                    tSensori.WidthPercentage = 100;
+                    tSensori.Width = 100;
                     tSensori.Spacing = 1;
                     tSensori.Padding = 1;
-                    tSensori.BorderColor = iTextSharp.text.Color.BLACK;
+                    tSensori.BorderColor = iTextSharp.text.BaseColor.Black;
                     tSensori.SetWidths(widths);
                     tSensori.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
                     tSensori.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;

@@ -332,10 +332,10 @@ namespace S040Configurazione.UserControls
                     int[] widths = new int[] { 3, 4, 16, 14, 10, 10 };
                     // Each row must add exactly six cells, in the same order as the header cells.
                     iTextSharp.text.Table tabellaElenco = new iTextSharp.text.Table(6);
-                    tabellaElenco.WidthPercentage = 100;
+                    tabellaElenco.Width = 100;
                     tabellaElenco.Spacing = 1;
                     tabellaElenco.Padding = 1;
-                    tabellaElenco.BorderColor = iTextSharp.text.Color.BLACK;
+                    tabellaElenco.BorderColor = iTextSharp.text.BaseColor.Black;
                     tabellaElenco.SetWidths(widths);
                     tabellaElenco.DefaultHorizontalAlignment = (int)Element.ALIGN_LEFT;
                     tabellaElenco.DefaultVerticalAlignment = (int)Element.ALIGN_MIDDLE;

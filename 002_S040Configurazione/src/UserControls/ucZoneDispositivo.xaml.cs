@@ -310,10 +310,10 @@ namespace S040Configurazione.UserControls
 
           var tbl  = new iTextSharp.text.Table(5)
                        {
-                         WidthPercentage         = 100,
+                         Width                   = 100,
                          Spacing                 = 1,
                          Padding                 = 1,
-                         BorderColor             = iTextSharp.text.Color.BLACK
+                         BorderColor             = iTextSharp.text.BaseColor.Black
                        };
 
           tbl.SetWidths(wid);

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using S040Configurazione.Classi;
+using CommandType = S040Configurazione.Classi.CommandType;
 using S040Configurazione.Forms;
 using S040Configurazione.UserControls;
 
@@ -738,7 +739,7 @@ namespace S040Configurazione.UserControls
                         else
                         {
                             // In polling, Reset ends the session. SyncClock or any other command
-                            // except Undef rebuilds the poll list and keeps going. Undef leaves
+                            // except Nessuno rebuilds the poll list and keeps going. Nessuno leaves
                             // the port open with nothing sent.
                             if (comConf.Messaggi[0].Command == CommandType.Reset)
                             {
@@ -755,7 +756,7 @@ namespace S040Configurazione.UserControls
                                 }
                                 else
                                 {
-                                    if (comConf.Messaggi[0].Command != CommandType.Undef)
+                                    if (comConf.Messaggi[0].Command != CommandType.Nessuno)
                                     {
                                         AvviaPolling();
                                     }
