@@ -435,7 +435,7 @@ namespace S040Configurazione.Classi
 
             //destinazioni:      conv(3)? ric( 26,27,28)==';' : ric(26,27,28)==' '
             //operatore logico/singole/estese
-            if (ric.Length == 33)
+            if (VersioneNuova)
             {
                 formula1 = ((ric[25] - 48) * 10) + (ric[26] - 48);
 
