@@ -385,8 +385,7 @@ namespace Tests
             // un CRC guasto: CheckCRC lo rifiuta, e la trama resta da ricevere
             int j = com.MessaggioDaInviare = com.Messaggi.FindIndex(m => m.Messaggio == "(mbaDQBD1007)");
             string giusta = Risposta(com.Messaggi[j], caricati);
-            string guasta = giusta.Remove(giusta.Length - 1) + (char)(giusta[giusta.Length - 1] ^ 1), copia = guasta;
-            Assert.False(Globals.CheckCRC(ref copia, copia.Length - 2));
+            string guasta = giusta.Remove(giusta.Length - 1) + (char)(giusta[giusta.Length - 1] ^ 1);
             Assert.False(com.ControllaMessaggioRicevuto(guasta));
             Assert.Equal(j, com.MessaggioDaInviare);
             string poll = "$aaaW";

@@ -157,7 +157,7 @@ namespace S040Configurazione.UserControls
                 }
                 cmbTipoAttuatore.ItemsSource = items;
 
-                // None is not in the list, so it falls back to the first entry.
+                // NA is not in the list, so it falls back to the first entry.
                 if (scheda.TAttuatori == TipoAttuatori.NA)
                 {
                     cmbTipoAttuatore.SelectedIndex = 0;
@@ -624,7 +624,7 @@ namespace S040Configurazione.UserControls
                 Paragraph p = new Paragraph(string.Concat(this.FindResource("Scheda").ToString()," 444 ", scheda.NomeScheda));
                 document.Add(p);
 
-                // This writes back to the card, not just to the printout: a None type becomes
+                // This writes back to the card, not just to the printout: an NA type becomes
                 // Elettrovalvole. Every type other than Elettrovalvole prints the evacuation time
                 // instead of the valve times.
                 if (scheda.TAttuatori == TipoAttuatori.NA)
