@@ -124,7 +124,6 @@ namespace S040Configurazione.UserControls
             try
             {
                 Impianto impianto = Globals.Impianto;
-                int min = 0, sec = 0;
 
                 txtNomeCentrale.Text = impianto.NomeCentrale;
                 txtDescrizione.Text = impianto.Descrizione;
@@ -133,21 +132,11 @@ namespace S040Configurazione.UserControls
                 chkModSetteSchede.IsChecked = impianto.ModSetteSchede;
 
                 // I ritardi sono in secondi e si mostrano in minuti e secondi, come li portano i messaggi
-                Globals.GetMinSecFromSec(impianto.RitardoRele, ref min, ref sec);
-                txtRitardoReleMin.Text = min.ToString();
-                txtRitardoReleSec.Text = sec.ToString();
-                Globals.GetMinSecFromSec(impianto.RitardoSirena1, ref min, ref sec);
-                txtRitardoSirena1Min.Text = min.ToString();
-                txtRitardoSirena1Sec.Text = sec.ToString();
-                Globals.GetMinSecFromSec(impianto.RitardoSirena2, ref min, ref sec);
-                txtRitardoSirena2Min.Text = min.ToString();
-                txtRitardoSirena2Sec.Text = sec.ToString();
-                Globals.GetMinSecFromSec(impianto.RitardoT1, ref min, ref sec);
-                txtRitardoT1Min.Text = min.ToString();
-                txtRitardoT1Sec.Text = sec.ToString();
-                Globals.GetMinSecFromSec(impianto.RitardoT2, ref min, ref sec);
-                txtRitardoT2Min.Text = min.ToString();
-                txtRitardoT2Sec.Text = sec.ToString();
+                MostraRitardo(impianto.RitardoRele, txtRitardoReleMin, txtRitardoReleSec);
+                MostraRitardo(impianto.RitardoSirena1, txtRitardoSirena1Min, txtRitardoSirena1Sec);
+                MostraRitardo(impianto.RitardoSirena2, txtRitardoSirena2Min, txtRitardoSirena2Sec);
+                MostraRitardo(impianto.RitardoT1, txtRitardoT1Min, txtRitardoT1Sec);
+                MostraRitardo(impianto.RitardoT2, txtRitardoT2Min, txtRitardoT2Sec);
 
                 txtNumeroPannelli.Text = impianto.NumeroPannelli.ToString();
                 chkTeletrasmissione.IsChecked = impianto.Teletrasmissione;
@@ -200,6 +189,14 @@ namespace S040Configurazione.UserControls
         {
             int valore;
             return int.TryParse(txt.Text, out valore) && valore >= 0;
+        }
+
+        private void MostraRitardo(int secondi, TextBox txtMin, TextBox txtSec)
+        {
+            int min = 0, sec = 0;
+            Globals.GetMinSecFromSec(secondi, ref min, ref sec);
+            txtMin.Text = min.ToString();
+            txtSec.Text = sec.ToString();
         }
 
         private int GetSec(TextBox txtMin, TextBox txtSec)
