@@ -258,8 +258,8 @@ namespace S040Configurazione.UserControls
 
                     if (scheda != null)
                     {
-                        // numeroInCombo keeps zone 0 in the list, matching the 0 written when the line
-                        // or module changes.
+                        // numeroInCombo puts each zone's number, not its title, in the item's Content,
+                        // as the (int) cast below needs.
                         List<ComboBoxItem> lstC = Globals.GetZones(scheda, ef.Linea, numeroInCombo: true);
                         cbi = lstC.Find(p => (int)p.Content == ef.Zona);
                         ComboBoxZona.ItemsSource = lstC;

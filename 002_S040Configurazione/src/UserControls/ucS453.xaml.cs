@@ -216,7 +216,7 @@ namespace S040Configurazione.UserControls
                 if (e.Column.DisplayIndex == (int)Colonne.Linea)
                 {
                     var NumLinea = (ComboBox)e.EditingElement;
-                    var r = (Rele) e.Row.Item;
+                    var r = (OutCtr) e.Row.Item;
                     var modScheda = Globals.Impianto.GetModuleFromName(r.Unita);
                     if (modScheda != null) NumLinea.ItemsSource = Globals.GetLines(modScheda);
                     NumLinea.SelectedValue = r.NumLinea;
@@ -224,7 +224,7 @@ namespace S040Configurazione.UserControls
                 if (e.Column.DisplayIndex == (int)Colonne.Zona)
                 {
                     var NumLinea = (ComboBox)e.EditingElement;
-                    var r = (Rele) e.Row.Item;
+                    var r = (OutCtr) e.Row.Item;
                     var modScheda = Globals.Impianto.GetModuleFromName(r.Unita);
                     // Zones are narrowed by both the module and the row's line.
                     if (modScheda != null) NumLinea.ItemsSource = Globals.GetZones(modScheda, r.NumLinea, true);

@@ -227,6 +227,13 @@ namespace S040Configurazione.UserControls
                                 v = 0;
                             else if (v > 999)
                                 v = 999;
+                            if (l.RitardoWarmup != v)
+                            {
+                                l.RitardoWarmup = v;
+                                this.dgrCanali.ItemsSource = null;
+                                this.dgrCanali.ItemsSource = scheda.Canali;
+                            }
+                            aggiornaDS = true;
                         }
                         if (e.Column.DisplayIndex == (int)ucS500.Colonne.SogliaPreallarme)
                         {

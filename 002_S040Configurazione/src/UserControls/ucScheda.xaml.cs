@@ -412,8 +412,8 @@ namespace S040Configurazione.UserControls
 
                 // A new board is saved by building an instance of its concrete type, creating its
                 // lines, relays, channels or outputs, and adding that instance to the
-                // installation. NA adds nothing. Existing boards are updated in place in the else
-                // branch.
+                // installation; the tab goes on with that instance. NA adds nothing. Existing
+                // boards are updated in place in the else branch.
                 if (nuovaScheda)
                 {
                     switch (scheda.TScheda)
@@ -428,6 +428,7 @@ namespace S040Configurazione.UserControls
                             s441.TScheda = scheda.TScheda;
                             s441.LedDispositiviAccesi = this.chkLedSensoriAccesi.IsChecked.GetValueOrDefault();
                             Globals.Impianto.Schede.Add(s441);
+                            scheda = s441;
                             break;
                         case TipoScheda.S442:
                             SchedaS442 s442 = new SchedaS442();
@@ -437,6 +438,7 @@ namespace S040Configurazione.UserControls
                             s442.TScheda = scheda.TScheda;
                             s442.LedSensoriAccesi = this.chkLedSensoriAccesi.IsChecked.GetValueOrDefault();
                             Globals.Impianto.Schede.Add(s442);
+                            scheda = s442;
                             break;
                         case TipoScheda.S443:
                             SchedaS443 s443 = new SchedaS443();
@@ -445,6 +447,7 @@ namespace S040Configurazione.UserControls
                             s443.Ridondata = scheda.Ridondata;
                             s443.TScheda = scheda.TScheda;
                             Globals.Impianto.Schede.Add(s443);
+                            scheda = s443;
                             break;
                         case TipoScheda.S444:
                             SchedaS444 s444 = new SchedaS444();
@@ -452,6 +455,7 @@ namespace S040Configurazione.UserControls
                             s444.Ridondata = scheda.Ridondata;
                             s444.TScheda = scheda.TScheda;
                             Globals.Impianto.Schede.Add(s444);
+                            scheda = s444;
                             break;
                         case TipoScheda.S448:
                             SchedaS448 s448 = new SchedaS448();
@@ -460,6 +464,7 @@ namespace S040Configurazione.UserControls
                             s448.Ridondata = scheda.Ridondata;
                             s448.TScheda = scheda.TScheda;
                             Globals.Impianto.Schede.Add(s448);
+                            scheda = s448;
                             break;
                         case TipoScheda.S500:
                             SchedaS500 s500 = new SchedaS500();
@@ -468,6 +473,7 @@ namespace S040Configurazione.UserControls
                             s500.Ridondata = scheda.Ridondata;
                             s500.TScheda = scheda.TScheda;
                             Globals.Impianto.Schede.Add(s500);
+                            scheda = s500;
                             break;
                         case TipoScheda.S453:
                             SchedaS453 s453 = new SchedaS453();
@@ -476,6 +482,7 @@ namespace S040Configurazione.UserControls
                             s453.Ridondata = scheda.Ridondata;
                             s453.TScheda = scheda.TScheda;
                             Globals.Impianto.Schede.Add(s453);
+                            scheda = s453;
                             break;
                         default:
                             break;
