@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using S040Configurazione.Classi;
+using System.Diagnostics;
+using System.IO;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Forms = System.Windows.Forms;
 
 namespace S040Configurazione.UserControls
 {
@@ -150,7 +155,71 @@ namespace S040Configurazione.UserControls
 
         public void Stampa()
         {
+            try
+            {
+                Forms::SaveFileDialog savefile = new Forms::SaveFileDialog();
+                Globals.Stampa(ref savefile, FindResource("Bilancie") + "-" + DateTime.Now.ToString("dd-MM-yyyy-HHmmss") + ".pdf");
+                Process P = new Process();
+                if (savefile.ShowDialog() == Forms::DialogResult.OK)
+                {
+                    try
+                    {
+                        // Il PDF si apre con il programma associato solo se è stato scritto senza errori
+                        if (StampaBilancie(savefile.FileName))
+                        {
+                            P.EnableRaisingEvents = false;
+                            P.StartInfo.FileName = savefile.FileName;
+                            P.Start();
+                        }
+                        else
+                        {
+                            MessageBox.Show(FindResource("ErroreStampa").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        App.log.WriteLog(GetType().Name, "Stampa", "Errore nell'apertura della stampa", e);
+                    }
+                }
+            }
+            catch (Exception E)
+            {
+                App.log.WriteLog(GetType().Name, "Stampa", "Errore nella stampa", E);
+            }
+        }
 
+        private bool StampaBilancie(string path)
+        {
+            try
+            {
+                Document doc = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                writer.PageEvent = new pdfPage(Title, this, true);
+                doc.Open();
+                Font fnt = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.NORMAL);
+                Font fntB = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.BOLD);
+                Table tbl = new Table(3);
+                tbl.Width = 100;
+                tbl.Padding = 1;
+                tbl.BorderColor = BaseColor.Black;
+                //Intestazioni della griglia, poi una riga per bilancia
+                foreach (DataGridColumn col in dgrBilancie.Columns)
+                    tbl.AddCell(new Cell(new Phrase(col.Header.ToString(), fntB)));
+                foreach (Bilancia b in Globals.Impianto.Bilancie)
+                {
+                    tbl.AddCell(new Cell(new Phrase(b.Numero.ToString(), fnt)));
+                    tbl.AddCell(new Cell(new Phrase(b.PesoTara.ToString(), fnt)));
+                    tbl.AddCell(new Cell(new Phrase(b.PesoNetto.ToString(), fnt)));
+                }
+                doc.Add(tbl);
+                doc.Close();
+                return true;
+            }
+            catch (Exception e)
+            {
+                App.log.WriteLog(GetType().Name, "StampaBilancie", "Errore nella stampa", e);
+                return false;
+            }
         }
 
         public string ImageSource

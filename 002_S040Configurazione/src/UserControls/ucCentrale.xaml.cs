@@ -306,7 +306,7 @@ namespace S040Configurazione.UserControls
             {
                 Impianto impianto = Globals.Impianto;
                 Document document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
-                pdfPage pdfPage = new pdfPage("", this, true);
+                pdfPage pdfPage = new pdfPage(Title, this, true);
 
                 PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(path, System.IO.FileMode.Create));
                 writer.PageEvent = pdfPage;
