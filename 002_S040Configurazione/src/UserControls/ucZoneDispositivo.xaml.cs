@@ -214,7 +214,7 @@ namespace S040Configurazione.UserControls
     {
       try
       {
-        ZonaDispositivo zd = Linea.GetZoneFromNum(((ZonaDispositivo)e.Row.Item).NumZonaDispositivo);
+        ZonaDispositivo zd = (ZonaDispositivo)e.Row.Item;
 
         // The flag is cleared on every edit and set only when the zone type actually changed.
         // dgrZone_CurrentCellChanged then rebinds the grid once the current cell has moved on.
@@ -234,11 +234,11 @@ namespace S040Configurazione.UserControls
 
             Classi.TipoZona tz;
 
-            tz = ((ZonaDispositivo)e.Row.Item).TZona = zd.TZona = (Classi.TipoZona)Convert.ToInt32(combo.SelectedValue.ToString() != "" ? combo.SelectedValue : "0");
+            tz = zd.TZona = (Classi.TipoZona)Convert.ToInt32(combo.SelectedValue.ToString() != "" ? combo.SelectedValue : "0");
           }
 
           // Se la zona è impostata a 'non utilizzata' viene disabilitata
-          ((ZonaDispositivo)e.Row.Item).Abilitata = zd.Abilitata = (int)((ZonaDispositivo)e.Row.Item).TZona != 0 && (((ZonaDispositivo)e.Row.Item).TZona != Classi.TipoZona.NonUtilizzata);
+          zd.Abilitata = (int)zd.TZona != 0 && (zd.TZona != Classi.TipoZona.NonUtilizzata);
         }
 
         // This sits outside the commit test, so a cancelled edit also marks the tab unsaved.
