@@ -426,6 +426,7 @@ namespace S040Configurazione.UserControls
                             s441.NomeScheda = scheda.NomeScheda;
                             s441.Ridondata = scheda.Ridondata;
                             s441.TScheda = scheda.TScheda;
+                            s441.ModSetteSchede = scheda.ModSetteSchede;
                             s441.LedDispositiviAccesi = this.chkLedSensoriAccesi.IsChecked.GetValueOrDefault();
                             Globals.Impianto.Schede.Add(s441);
                             scheda = s441;
@@ -436,6 +437,7 @@ namespace S040Configurazione.UserControls
                             s442.NomeScheda = scheda.NomeScheda;
                             s442.Ridondata = scheda.Ridondata;
                             s442.TScheda = scheda.TScheda;
+                            s442.ModSetteSchede = scheda.ModSetteSchede;
                             s442.LedSensoriAccesi = this.chkLedSensoriAccesi.IsChecked.GetValueOrDefault();
                             Globals.Impianto.Schede.Add(s442);
                             scheda = s442;
@@ -446,6 +448,7 @@ namespace S040Configurazione.UserControls
                             s443.NomeScheda = scheda.NomeScheda;
                             s443.Ridondata = scheda.Ridondata;
                             s443.TScheda = scheda.TScheda;
+                            s443.ModSetteSchede = scheda.ModSetteSchede;
                             Globals.Impianto.Schede.Add(s443);
                             scheda = s443;
                             break;
@@ -454,6 +457,7 @@ namespace S040Configurazione.UserControls
                             s444.NomeScheda = scheda.NomeScheda;
                             s444.Ridondata = scheda.Ridondata;
                             s444.TScheda = scheda.TScheda;
+                            s444.ModSetteSchede = scheda.ModSetteSchede;
                             Globals.Impianto.Schede.Add(s444);
                             scheda = s444;
                             break;
@@ -463,6 +467,7 @@ namespace S040Configurazione.UserControls
                             s448.NomeScheda = scheda.NomeScheda;
                             s448.Ridondata = scheda.Ridondata;
                             s448.TScheda = scheda.TScheda;
+                            s448.ModSetteSchede = scheda.ModSetteSchede;
                             Globals.Impianto.Schede.Add(s448);
                             scheda = s448;
                             break;
@@ -472,6 +477,7 @@ namespace S040Configurazione.UserControls
                             s500.NomeScheda = scheda.NomeScheda;
                             s500.Ridondata = scheda.Ridondata;
                             s500.TScheda = scheda.TScheda;
+                            s500.ModSetteSchede = scheda.ModSetteSchede;
                             Globals.Impianto.Schede.Add(s500);
                             scheda = s500;
                             break;
@@ -481,6 +487,7 @@ namespace S040Configurazione.UserControls
                             s453.NomeScheda = scheda.NomeScheda;
                             s453.Ridondata = scheda.Ridondata;
                             s453.TScheda = scheda.TScheda;
+                            s453.ModSetteSchede = scheda.ModSetteSchede;
                             Globals.Impianto.Schede.Add(s453);
                             scheda = s453;
                             break;
