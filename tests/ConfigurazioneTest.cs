@@ -40,8 +40,8 @@ namespace Tests
 
         /// <summary>
         /// Un impianto con una scheda di ogni tipo, ogni record con valori diversi. I titoli sono già
-        /// lunghi quanto il campo della trama (21 caratteri, 20 quelli che il canale S500 rilegge) e
-        /// nessuna zona è NA (la trama la rimanda come NonUtilizzata): sono i valori che la centrale restituisce.
+        /// lunghi quanto il campo della trama (21 caratteri) e nessuna zona è NA (la trama la rimanda
+        /// come NonUtilizzata): sono i valori che la centrale restituisce.
         /// </summary>
         static Impianto ImpiantoDiProva(string tipoCentrale)
         {
@@ -194,7 +194,7 @@ namespace Tests
                 c.RitardoWarmup = n * 100 + 20;
                 c.SogliaPreallarme = n + 0.5;
                 c.SogliaAllarme = 20 + n;
-                c.Titolazione = ("Canale " + n).PadRight(20);
+                c.Titolazione = ("Canale " + n).PadRight(21);
             }
 
             s441.Formule.Add(F(10, E("mba", TipoAllarme.Allarme, 1, 3, "(", "", TipoOperatore.AND), E("jba", TipoAllarme.Guasto, 2, 17, "", ")", TipoOperatore.OR), E("iba", TipoAllarme.Preallarme, 8, 0, "", "", TipoOperatore.AND)));
@@ -316,10 +316,6 @@ namespace Tests
             Globals.Impianto = b;
             Sessione(Download(), upload.Messaggi);
             Sessione(Download(), upload.Messaggi);
-
-            // la trama S500 non porta il tipo di soglia: CanaleS500.RiceviMessaggioDownload la legge sempre come Corrente
-            foreach (CanaleS500 c in ((SchedaS500)a.Schede[6]).Canali)
-                c.TipoValoreSoglia = TipoSoglia.Corrente;
             Assert.Equal(Xml(a), Xml(b));
         }
 
@@ -392,11 +388,33 @@ namespace Tests
             poll += (char)(Globals.GetCRC(poll)[0] ^ 1);
             Assert.False(Globals.CheckCRC(ref poll, 5));
 
+            // una risposta corta, come un'anomalia, a un record con eco mascherato ('*'): un rifiuto
+            ComunicazioneConfigurazione up = Upload();
+            int k = up.MessaggioDaInviare = up.Messaggi.FindIndex(m => m.Risposta.EndsWith("*)"));
+            string anomalia = "(aaa4r700)";
+            Assert.False(up.ControllaMessaggioRicevuto(anomalia + Globals.GetCRC(anomalia)));
+            Assert.Equal(k, up.MessaggioDaInviare);
+
             // un rifiuto alla prima trama vera fa ricominciare dal polling
             com.MessaggioDaInviare = 2;
             string altra = "(aaa6PIC000)";
             Assert.True(com.ControllaMessaggioRicevuto(altra + Globals.GetCRC(altra)));
             Assert.Equal(0, com.MessaggioDaInviare);
+        }
+
+        [Theory]
+        [InlineData(TipoScheda.S443, 8)]
+        [InlineData(TipoScheda.S442, 80)]
+        public void IlVecchioUploadDelleFormuleMandaQuelleCheIlDownloadChiede(TipoScheda tipo, int formule)
+        {
+            var conf = new Configurazione { TScheda = tipo, NomeCentrale = "aaa", NomeScheda = "kba" };
+            var upload = new ComunicazioneConfigurazioneOld();
+            var download = new ComunicazioneConfigurazioneOld();
+            Assert.True(upload.CreaMessaggiDaInviare(conf) && download.CreaMessaggiDaInviareDownload(conf));
+            // formule da 10 in su, una trama per numero tra apertura, schede e chiusura
+            string Numeri(ComunicazioneConfigurazioneOld com) => string.Join(" ", com.Messaggi.Skip(2).Take(com.Messaggi.Count - 3).Select(m => m.Substring(7, 2)));
+            Assert.Equal(string.Join(" ", Enumerable.Range(10, formule)), Numeri(download));
+            Assert.Equal(Numeri(download), Numeri(upload));
         }
 
         [Fact]

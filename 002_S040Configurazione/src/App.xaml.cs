@@ -30,7 +30,7 @@ namespace S040Configurazione
             {
                 if (e.Args[i].Split('=')[0].ToLower() == "/u")
                 {
-                    string productCode = e.Args[i].Split('=')[1];
+                    string productCode = e.Args[i].Split('=').Last();
                     Guid code;
                     if (Guid.TryParse(productCode, out code))
                     {

@@ -22,11 +22,13 @@ namespace S040Configurazione.Classi
         /// </summary>
         public string GetLastVersion()
         {
-            WebClient client = new WebClient();
-            Stream stream = client.OpenRead(file_download);
-            StreamReader reader = new StreamReader(stream);
-            string content = reader.ReadToEnd();
-            return content;
+            using (WebClient client = new WebClient())
+            using (Stream stream = client.OpenRead(file_download))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                string content = reader.ReadToEnd();
+                return content;
+            }
         }
 
     }

@@ -460,14 +460,15 @@ namespace S040Configurazione.Classi
             if (messaggio.Risposta != "")
             {
                 // Each '*' position in Risposta is copied into the received text, so that
-                // character is ignored; e.g. expected "(N*)" accepts "(N5)". The received text
-                // must reach the last '*' position, or the indexer throws.
+                // character is ignored; e.g. expected "(N*)" accepts "(N5)". A '*' past the end
+                // of a shorter reply is skipped, and the lengths then differ.
                 while (i > -1)
                 {
                     i = messaggio.Risposta.IndexOf('*', i);
                     if (i > -1)
                     {
-                        mRicevutoMascherato[i] = '*';
+                        if (i < mRicevutoMascherato.Length)
+                            mRicevutoMascherato[i] = '*';
                         i++;
                     }
                 }

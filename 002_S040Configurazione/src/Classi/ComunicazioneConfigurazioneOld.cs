@@ -97,7 +97,7 @@ namespace S040Configurazione.Classi
                 // ordinamento per n. preciso (x compatibilità con vecchio codice)
                 conf.Formule = conf.Formule.OrderBy(f => f.Numero).ToList();
                 // CICLO X LE FORMULE
-                for (int numeroFormula = 10; numeroFormula < maxNrFormule; numeroFormula++)
+                for (int numeroFormula = 10; numeroFormula < maxNrFormule + 10; numeroFormula++)
                 {
                     // cerco numero tra le formule esistenti
                     Formula formulaDaInviare = conf.Formule.Find(f => f.Numero == numeroFormula);

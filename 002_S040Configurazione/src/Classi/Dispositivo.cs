@@ -275,9 +275,8 @@ namespace S040Configurazione.Classi
             MessRisp messaggio = new MessRisp();
             messaggio.Messaggio = msg;
             // In the expected echo, the command letters DPB become DVB and the filler "0)" becomes
-            // "*)". Replace acts on every occurrence, so the same substitutions also apply inside
-            // the title.
-            messaggio.Risposta = messaggio.Messaggio.Replace("DPB", "DVB").Replace("0)", "*)");
+            // "*)". A "0)" inside the title becomes "*)" too, which still matches the echoed "0".
+            messaggio.Risposta = messaggio.Messaggio.Substring(0, 4) + "DVB" + messaggio.Messaggio.Substring(7).Replace("0)", "*)");
             return messaggio;
         }
         /// <summary>

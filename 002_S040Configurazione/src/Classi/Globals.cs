@@ -45,9 +45,8 @@ namespace S040Configurazione.Classi
                 // false.
                 XmlSerializer mySerializer = new XmlSerializer(typeof(Impianto));
                 // To write the file 
-                TextWriter WriteFileStream = new StreamWriter(impianto.PercorsoFile);
-                mySerializer.Serialize(WriteFileStream, impianto);
-                WriteFileStream.Close();
+                using (TextWriter WriteFileStream = new StreamWriter(impianto.PercorsoFile))
+                    mySerializer.Serialize(WriteFileStream, impianto);
             }
             catch (Exception e)
             {
@@ -63,9 +62,9 @@ namespace S040Configurazione.Classi
             {
                 XmlSerializer mySerializer = new XmlSerializer(typeof(Impianto));
 
-                TextReader ReadFileStream = new StreamReader(nomeFile);
-                Impianto i = (Impianto)mySerializer.Deserialize(ReadFileStream);
-                ReadFileStream.Close();
+                Impianto i;
+                using (TextReader ReadFileStream = new StreamReader(nomeFile))
+                    i = (Impianto)mySerializer.Deserialize(ReadFileStream);
 
                 return i;
             }
@@ -99,9 +98,8 @@ namespace S040Configurazione.Classi
             {
                 XmlSerializer mySerializer = new XmlSerializer(typeof(MySerialPort));
                 // To write the file 
-                TextWriter WriteFileStream = new StreamWriter(ConfigDirectory+ "\\spConfig.xml");
-                mySerializer.Serialize(WriteFileStream, mySp);
-                WriteFileStream.Close();
+                using (TextWriter WriteFileStream = new StreamWriter(ConfigDirectory+ "\\spConfig.xml"))
+                    mySerializer.Serialize(WriteFileStream, mySp);
             }
             catch (Exception e)
             {
@@ -120,9 +118,8 @@ namespace S040Configurazione.Classi
                 // own defaults.
                 if (File.Exists(ConfigDirectory + "\\spConfig.xml"))
                 {
-                    TextReader ReadFileStream = new StreamReader(ConfigDirectory + "\\spConfig.xml");
-                    mp = (MySerialPort)mySerializer.Deserialize(ReadFileStream);
-                    ReadFileStream.Close();
+                    using (TextReader ReadFileStream = new StreamReader(ConfigDirectory + "\\spConfig.xml"))
+                        mp = (MySerialPort)mySerializer.Deserialize(ReadFileStream);
                 }
                 return mp;
             }
@@ -485,7 +482,7 @@ namespace S040Configurazione.Classi
                 object obj = Resource.ResourceManager.GetObject(name);
                 MemoryStream memoryStream = new MemoryStream();
                 ((Bitmap)obj).Save(memoryStream, format);
-                return memoryStream.GetBuffer();
+                return memoryStream.ToArray();
             }
             catch (System.Exception ex)
             {
@@ -1009,7 +1006,7 @@ namespace S040Configurazione.Classi
                 if (p||ti.IsSelected)
                     return true;
             }
-            return false;
+            return ti.IsSelected;
         }
 
         /*Metodo ricorsivo per trovare la catena di nodi impostata*/

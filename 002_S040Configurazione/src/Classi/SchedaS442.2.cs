@@ -178,14 +178,13 @@ namespace S040Configurazione.Classi
         /// <summary>
         /// Checks the '(' and the three-character board code, then that characters 4-7 match the
         /// request with DQB turned into DVB. For example, a request with "DQBI" expects "DVBI".
-        /// This method has no catch, so a reply shorter than the indices it reads throws to the
-        /// caller.
+        /// A reply shorter than 9 characters, or a board reply shorter than 13, is rejected.
         /// </summary>
         public bool RiceviMessaggioDownload(MessRisp ms, string msgRicevuto)
         {
             //Controllo che la stringa ricevuta sia per questa scheda
             char[] app = msgRicevuto.ToCharArray();
-            if (app[0] != '(')
+            if (app.Length < 9 || app[0] != '(')
                 return false;
             string codScheda = app[1].ToString() + app[2].ToString() + app[3].ToString();
             if (codScheda != NomeScheda)
@@ -225,6 +224,8 @@ namespace S040Configurazione.Classi
         public bool RiceviMessaggioDownloadScheda(string msgRicevuto)
         {
             char[] app = msgRicevuto.ToCharArray();
+            if (app.Length < 13 || app[12] != ')')
+                return false;
             //Segnalazione di sensore in allarme
             if (app[9] == '1')
                 ledSensoriAccesi = true;
@@ -241,8 +242,6 @@ namespace S040Configurazione.Classi
             else
                 linee[1].Abilitata = false;
 
-            if (app[12] != ')')
-                return false;
             return true;
         }
         

@@ -108,7 +108,7 @@ namespace S040Configurazione.Classi
             m.Messaggio += "0)";
 
             //schede in ritorno
-            m.Risposta = m.Messaggio.Replace("DPB", "DVB").Replace("0)", "*)");
+            m.Risposta = m.Messaggio.Substring(0, 4) + "DVB" + m.Messaggio.Substring(7).Replace("0)", "*)");
 
             return m;
         }
@@ -277,7 +277,7 @@ namespace S040Configurazione.Classi
             char[] ric = msgRicevuto.ToCharArray();
 
             //verifico che inizi con (
-            if (ric[0] != '(')
+            if (ric.Length < 9 || ric[0] != '(')
                 return false;
 
             //verifico che la scheda sia quella corretta

@@ -113,7 +113,7 @@ namespace S040Configurazione.Classi
             m.Messaggio += ")";
 
             //schede in ritorno
-            m.Risposta = m.Messaggio.Replace("DPB", "DVB").Replace("0)", "*)");
+            m.Risposta = m.Messaggio.Substring(0, 4) + "DVB" + m.Messaggio.Substring(7).Replace("0)", "*)");
 
             return m;
         }
@@ -162,7 +162,7 @@ namespace S040Configurazione.Classi
                     abilitato = false;
 
                 //tipo di valore
-                tipoValoreSoglia = TipoSoglia.Corrente;
+                tipoValoreSoglia = TipoSoglia.Percentuale;
 
                 //ritardo warmup
                 ritardoWarmup = (ric[10] - 48) * 100 + (ric[11] - 48) * 10 + (ric[12] - 48);
@@ -178,8 +178,8 @@ namespace S040Configurazione.Classi
                 //titolazione 
                 temp = 19;
                 titolazione = "";
-                // Reads 20 title characters (19-38), padding spaces included.
-                for (; temp < 39; temp++)
+                // Reads 21 title characters (19-39), padding spaces included.
+                for (; temp < 40; temp++)
                     titolazione += ric[temp].ToString();
                 
 
@@ -276,7 +276,7 @@ namespace S040Configurazione.Classi
             char[] ric = msgRicevuto.ToCharArray();
 
             //verifico che inizi con (
-            if (ric[0] != '(')
+            if (ric.Length < 9 || ric[0] != '(')
                 return false;
 
             //verifico che la scheda sia quella corretta
