@@ -648,6 +648,8 @@ namespace S040Configurazione.UserControls
 
         private bool StampaDispositivi(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
                 string ids = "";
@@ -663,9 +665,10 @@ namespace S040Configurazione.UserControls
 
                 // A4 landscape with the shared margins. FileMode.Create overwrites an existing
                 // file of the same name.
-                Document doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage pp = new pdfPage(Barcode, this, true);
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = pp;
                 doc.Open();
 
@@ -778,10 +781,13 @@ namespace S040Configurazione.UserControls
                 }
                 #endregion
                 doc.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 // Any failure while building the PDF is logged and reported as false, so Stampa
                 // shows the print error instead of opening the file.
                 App.log.WriteLog(this.GetType().Name, "StampaDispositivi", "Errore nella stampa dei dispositivi", ex);

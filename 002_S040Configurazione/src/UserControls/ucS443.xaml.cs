@@ -525,6 +525,8 @@ namespace S040Configurazione.UserControls
 
         private bool StampaScheda(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
                 // Same pattern as the tab title, but with the board's NomeScheda instead of the
@@ -532,13 +534,14 @@ namespace S040Configurazione.UserControls
                 string titolo = this.FindResource("Rele") + " - 443 " + schedaS443.NomeScheda;
 
                 //Create the PDF Document, sets the page size to A4 and set the margins
-                Document doc = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                doc = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
 
                 //initialize the pageevenhandler class
                 pdfPage page = new pdfPage(titolo, this, true);
 
                 //assin the class to the writer class for firing events
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = page;
                 
                 //open the PDF Document
@@ -619,11 +622,14 @@ namespace S040Configurazione.UserControls
                 }
 
                 doc.Close();
+                fs.Close();
 
                 return true;
             }
             catch (Exception e)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 // Returning false makes Stampa show the print error message instead of opening the
                 // file.
                 App.log.WriteLog(this.GetType().Name, "StampaScheda", "Errore nella stampa", e);

@@ -278,12 +278,15 @@ namespace S040Configurazione.UserControls
         #region Stampa scheda
         private bool StampaScheda(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
                 string titolo = FindResource("Linee") + " - 448 " + scheda.NomeScheda;
-                Document doc = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                doc = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage PageEventHandler = new pdfPage(titolo, this, true);
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = PageEventHandler;
                 doc.Open();
                 Font fnt = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.NORMAL);
@@ -329,10 +332,13 @@ namespace S040Configurazione.UserControls
                     doc.Add(tbl);
                 }
                 doc.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception e)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaScheda", "Errore nella stampa", e);
                 return false;
             }

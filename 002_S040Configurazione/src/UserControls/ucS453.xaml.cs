@@ -446,13 +446,16 @@ namespace S040Configurazione.UserControls
 
         private bool StampaScheda(string path)
         {
+            iTextSharp.text.Document document = null;
+            FileStream fs = null;
             try
             {
                 string Titolo = FindResource("Output") + " - 453 " + schedaS453.NomeScheda;
-                var document = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                document = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 var pag = new pdfPage(Titolo, this, true);
                 // FileMode.Create overwrites any file already at the chosen path.
-                var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = pag;
                 document.Open();
                 iTextSharp.text.Font cellFont = iTextSharp.text.FontFactory.GetFont("Helvetica", 8, iTextSharp.text.Font.NORMAL);
@@ -529,10 +532,13 @@ namespace S040Configurazione.UserControls
                     document.Add(Tabella1);
                 }
                 document.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception exc)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(GetType().Name, MethodInfo.GetCurrentMethod().Name, "Errore nella stampa", exc);
                 return false;
             }

@@ -558,15 +558,18 @@ namespace S040Configurazione.UserControls
         {
             string sDescr = "";
             string sDescrRid = "";
+            Document document = null;
+            System.IO.FileStream fs = null;
             try
             {
-                Document document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
+                document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
                 pdfPage pdfPage = new pdfPage(sDescr, this, true);
 
 
                 // The file is created or overwritten. If the file is open elsewhere this throws,
                 // and the result is reported as a failed print.
-                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(path, System.IO.FileMode.Create));
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = pdfPage;
                 document.Open();
 
@@ -699,10 +702,13 @@ namespace S040Configurazione.UserControls
                 }
 
                 document.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaScheda", "Errore nella stampa", ex);
                 return false;
             }

@@ -298,6 +298,8 @@ namespace S040Configurazione.UserControls
 
         private bool StampaZone(string path)
         {
+            iTextSharp.text.Document doc = null;
+            FileStream fs = null;
             try
             {
                 // This local string hides the field, so the zone data below is reached through
@@ -313,10 +315,11 @@ namespace S040Configurazione.UserControls
                     linea = " - " + this.FindResource("Ucc.Linea2");
                 }
                 string intestazione = this.FindResource("Zone") + " " + this.FindResource("Scheda") + " " + this.scheda.NomeScheda + linea;
-                iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
+                doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
                 pdfPage pgEvent = new pdfPage(intestazione, (UserControl)this, true);
                 // FileMode.Create overwrites an existing file with the same name.
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = pgEvent;
                 doc.Open();
                 Font NormalFont = FontFactory.GetFont("Helvetica", 8, Font.NORMAL);
@@ -374,10 +377,13 @@ namespace S040Configurazione.UserControls
                 }
 
                 doc.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception err)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaZone", "Errore nella stampa", err);
                 // A false result makes Stampa show the print error message instead of opening the
                 // file.

@@ -274,6 +274,8 @@ namespace S040Configurazione.UserControls
 
     private bool StampaZone(string path)
     {
+      iTextSharp.text.Document doc = null;
+      System.IO.FileStream fs = null;
       try
       {
         string intestazione = "";
@@ -289,9 +291,10 @@ namespace S040Configurazione.UserControls
         
         string titolo = FindResource("Zone") + " " + FindResource("Scheda") + " " + Scheda.NomeScheda + intestazione;
 
-        var doc  = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+        doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
         var page = new pdfPage(titolo, this, true);
-        var w    = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, new System.IO.FileStream(path, System.IO.FileMode.Create));
+        fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
+        var w    = iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
 
         w.PageEvent = page;
 
@@ -350,11 +353,14 @@ namespace S040Configurazione.UserControls
         }
 
         doc.Close();
+        fs.Close();
 
         return true;
       }
       catch (Exception ex)
       {
+        if (doc != null && doc.IsOpen()) doc.Close();
+        if (fs != null) fs.Close();
         App.log.WriteLog(GetType().Name, "StampaZone", "Errore nella stampa", ex);
         return false;
       }
