@@ -295,9 +295,9 @@ namespace S040Configurazione.UserControls
                 // Content and the Rele, so the cell shows the reset value as well.
                 if (e.EditAction == DataGridEditAction.Commit && (Colonne)e.Column.DisplayIndex == Colonne.NumFormulaCablata)
                 {
-                    // An empty selected value is stored as 0.
+                    // An empty or missing selected value is stored as 0.
                     ComboBox c = (ComboBox)e.EditingElement;
-                    ((Rele)e.Row.Item).NumFormulaCablata = Convert.ToInt32(c.SelectedValue.ToString() != "" ? c.SelectedValue : "0");
+                    ((Rele)e.Row.Item).NumFormulaCablata = Convert.ToInt32(c.SelectedValue != null && c.SelectedValue.ToString() != "" ? c.SelectedValue : "0");
 
                     // resetto la scheda
                     DataGridCell dc = Globals.GetCell(dgrRele, e.Row, (int)Colonne.Unita);

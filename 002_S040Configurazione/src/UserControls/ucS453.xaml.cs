@@ -248,7 +248,7 @@ namespace S040Configurazione.UserControls
                 if (e.EditAction == DataGridEditAction.Commit && e.Column.DisplayIndex == (int)Colonne.NumFormulaCablata)
                 {
                     var cmb = (ComboBox) e.EditingElement;
-                    ((OutCtr)e.Row.Item).NumFormulaCablata = Convert.ToInt32(cmb.SelectedValue.ToString() != "" ? cmb.SelectedValue : "0");
+                    ((OutCtr)e.Row.Item).NumFormulaCablata = Convert.ToInt32(cmb.SelectedValue != null && cmb.SelectedValue.ToString() != "" ? cmb.SelectedValue : "0");
                     var c1 = Globals.GetCell(dgrRele, e.Row, (int)Colonne.Unita);
                     c1.Content = "";
                     ((OutCtr) e.Row.Item).Unita = "";
