@@ -416,24 +416,10 @@ namespace S040Configurazione.UserControls
                         }
                         else
                         {
-                            // The channel list is rebuilt for the chosen model's channel count.
-                            // This replaces the ItemsSource of the whole column, so every row's
-                            // combo offers the same list afterwards.
-                            DataGridComboBoxColumn dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata1];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo),(ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata2];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata3];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata4];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata5];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
+                            // The channel list for the chosen model's channel count is given to
+                            // this row's combo only, when its channel cell is edited
+                            // (dgrDispositivi_PreparingCellForEdit); the columns keep the whole
+                            // list for the other rows.
                             // After a valid model change every channel selection is reset to
                             // channel 1. The formulas and delays are left as they were.
                             DataGridCell c = Globals.GetCell(dgrDispositivi, e.Row, (int)Colonne.NumCanaleFormulaCablata1);
@@ -591,6 +577,30 @@ namespace S040Configurazione.UserControls
             catch (Exception ex)
             {
                 App.log.WriteLog(this.GetType().Name, "dgrDispositivi_BeginningEdit", "Errore", ex);
+            }
+        }
+
+        private void dgrDispositivi_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
+        {
+            try
+            {
+                // A channel combo offers only the channels of its own row's model. The current
+                // value is set again after ItemsSource so it is looked up in the narrowed list.
+                if (e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata1 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata2 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata3 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata4 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata5)
+                {
+                    ComboBox comboBox = (ComboBox)e.EditingElement;
+                    object canale = comboBox.SelectedValue;
+                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
+                    comboBox.SelectedValue = canale;
+                }
+            }
+            catch (Exception ex)
+            {
+                App.log.WriteLog(this.GetType().Name, "dgrDispositivi_PreparingCellForEdit", "Errore", ex);
             }
         }
 
