@@ -187,7 +187,7 @@ namespace S040Configurazione.UserControls
                     case MessageBoxResult.Cancel:
                         return false;
                     case MessageBoxResult.Yes:
-                        return SalvaFormula();
+                        return ControllaFormula() && SalvaFormula();
                     default:
                         return true;
                 }
@@ -455,10 +455,12 @@ namespace S040Configurazione.UserControls
                     {
                         ImpostaFineFormula();
 
-                        // Only a new formula is added. An edited one is changed in place through
-                        // the grid binding.
+                        // Only a new formula is added, once: from here on it is in the list, so a
+                        // later save does not add it again. An edited one is changed in place
+                        // through the grid binding.
                         if (nuovaFormula)
                             scheda.Formule.Add(formula);
+                        nuovaFormula = false;
 
                         unsaved = false;
 

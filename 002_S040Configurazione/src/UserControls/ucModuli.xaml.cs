@@ -262,12 +262,13 @@ namespace S040Configurazione.UserControls
                         }
                     }
 
-                    // Model 0 has no zone. The zone is reset to 0 and its cell blanked, and
-                    // BeginningEdit then blocks the zone cell.
+                    // Model 0 has no zone. The module leaves its zone's list, the zone is reset
+                    // to 0 and its cell blanked, and BeginningEdit then blocks the zone cell.
                     if ((int)((Modulo)e.Row.Item).MModulo == 0)
                     {
                         System.Windows.Controls.DataGridCell dgc = Globals.GetCell(dgrModuli, e.Row, (int)Colonne.Zona);
                         dgc.Content = "";
+                        if (m.NumZona != 0) linea.GetZoneFromNum(m.NumZona).Moduli.Remove(((Modulo)e.Row.Item).NumModulo);
                         ((Modulo)e.Row.Item).NumZona = m.NumZona = 0;
                     }
 
@@ -410,6 +411,8 @@ namespace S040Configurazione.UserControls
 
         private bool StampaModuli(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
                 string LineaTitle = "";
@@ -423,10 +426,10 @@ namespace S040Configurazione.UserControls
                 }
 
                 string titolo = this.FindResource("Moduli") + " " + this.FindResource("Scheda") + " " + schedaS442.NomeScheda + LineaTitle;
-                Document doc = new iTextSharp.text.Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                doc = new iTextSharp.text.Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage page = new pdfPage(titolo, this, true);
                 // FileMode.Create overwrites an existing file of the same name.
-                PdfWriter wri = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                PdfWriter wri = PdfWriter.GetInstance(doc, fs = new FileStream(path, FileMode.Create));
                 wri.PageEvent = page;
                 doc.Open();
 
@@ -501,11 +504,17 @@ namespace S040Configurazione.UserControls
                 }
 
                 doc.Close();
+                // Document.Close leaves the file stream open, so it is closed here.
+                fs.Close();
 
                 return true;
             }
             catch (Exception ex)
-            { App.log.WriteLog(this.GetType().Name, "StampaModuli", "Errore nella stampa dei moduli", ex); }
+            {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
+                App.log.WriteLog(this.GetType().Name, "StampaModuli", "Errore nella stampa dei moduli", ex);
+            }
             return false;
         }
 

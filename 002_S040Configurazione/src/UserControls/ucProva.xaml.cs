@@ -93,6 +93,8 @@ namespace S040Configurazione.UserControls
             elemento.Content = "Prova" + elemento.Tag;
             formule.Add(elemento);
             DataGridComboBoxColumn cboFormule = ((DataGridComboBoxColumn)dgrModuli.Columns[2]);
+            // Null first: the same list again raises no change, so the new item would not show.
+            cboFormule.ItemsSource = null;
             cboFormule.ItemsSource = formule;
         }
     }

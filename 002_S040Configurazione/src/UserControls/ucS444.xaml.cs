@@ -73,7 +73,7 @@ namespace S040Configurazione.UserControls
             try
             {
                 // Saves first so the PDF shows what is on screen. If any of the five numeric boxes
-                // fails the check, annulla is true and no file is asked for.
+                // fails the check, or Salva fails, annulla is true and no file is asked for.
                 btnSalva_Click(btnSalva, null);
                 if (annulla)
                     return;
@@ -120,13 +120,13 @@ namespace S040Configurazione.UserControls
 
         /// <summary>
         /// scheda is the working card that Salva writes into directly. vecchiaScheda is the copy
-        /// taken in apriScheda, and Chiudi puts it back.
+        /// taken in apriScheda, or the card itself after Salva, and Chiudi puts it back.
         /// </summary>
         public SchedaS444 scheda;
         public SchedaS444 vecchiaScheda;
         private bool unsaved;
         /// <summary>
-        /// Set by btnSalva_Click: true when the numeric check failed and nothing was saved. Stampa
+        /// Set by btnSalva_Click: true when the numeric check or Salva failed. Stampa
         /// reads it to stop before asking for a file.
         /// </summary>
         private bool annulla;
@@ -140,7 +140,7 @@ namespace S040Configurazione.UserControls
             {
                 // The copy is retaken on every call, including the reloads done by Chiudi and
                 // btnNuovaFormula_Click. Chiudi therefore reverts only to the state at the last
-                // reload.
+                // reload or save.
                 vecchiaScheda = ObjectCopier.Clone<SchedaS444>(scheda);
                 //Tipo di attuatore
                 List<ComboBoxItem> items = new List<ComboBoxItem>();
@@ -325,8 +325,7 @@ namespace S040Configurazione.UserControls
                 // with any actuator type.
                 if (txtDurataEV1.IsNumeric() && txtDurataEV2.IsNumeric() && txtRitardoEV1.IsNumeric() && txtRitardoEV2.IsNumeric() && txtTempoEvacuazione.IsNumeric())
                 {
-                    Salva();
-                    annulla = false;
+                    annulla = !Salva();
                 }
                 else
                 {
@@ -473,6 +472,8 @@ namespace S040Configurazione.UserControls
                 scheda.MSTOP = (ModalitaStop)((ComboBoxItem)cmbStop.SelectedValue).Tag;
 
                 unsaved = false;
+                // What is saved is what Chiudi keeps.
+                vecchiaScheda = scheda;
 
                 return true;
             }
@@ -606,15 +607,17 @@ namespace S040Configurazione.UserControls
 
         private bool StampaScheda(string path)
         {
+            Document document = null;
+            FileStream fs = null;
             try
             {
                 string sPageHeaderString = "";
 
 
-                Document document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
+                document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
                 pdfPage page = new pdfPage(sPageHeaderString, this, true);
                 // FileMode.Create overwrites an existing file of the same name.
-                PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
                 writer.PageEvent = page;
                 document.Open();
 
@@ -694,11 +697,15 @@ namespace S040Configurazione.UserControls
                 document.Add(p);
 
                 document.Close();
+                // Document.Close leaves the file stream open, so it is closed here.
+                fs.Close();
 
                 return true;
             }
             catch (Exception ex)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaScheda", "Errore nella stampa", ex);
                 return false;
             }

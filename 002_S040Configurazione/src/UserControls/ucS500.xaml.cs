@@ -343,13 +343,15 @@ namespace S040Configurazione.UserControls
 
         private bool StampaScheda(string path)
         {
+            Document document = null;
+            FileStream fs = null;
             try
             {
                 // Same text as the tab Title.
                 string outputTitle = FindResource("Canali").ToString() + " - 500 " + scheda.NomeScheda;
-                Document document = new Document(PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
+                document = new Document(PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
                 pdfPage page = new pdfPage(outputTitle, this, true);
-                PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
                 writer.PageEvent = page;
                 document.Open();
 
@@ -358,8 +360,8 @@ namespace S040Configurazione.UserControls
 
                 if (scheda.Canali.Count > 0)
                 {
-                    int[] widths = new int[] { 3, 4, 35, 15 };
-                    Table table = new Table(4);
+                    int[] widths = new int[] { 3, 4, 15, 15, 15, 35 };
+                    Table table = new Table(6);
                     table.Width = 100;
                     table.Spacing = 1;
                     table.Padding = 1;
@@ -388,6 +390,12 @@ namespace S040Configurazione.UserControls
                         table.AddCell(cell);
                         cell = new Cell(new Phrase(c.Abilitato ? "X" : " ", fstd));
                         table.AddCell(cell);
+                        cell = new Cell(new Phrase(c.RitardoWarmup.ToString(), fstd));
+                        table.AddCell(cell);
+                        cell = new Cell(new Phrase(c.SogliaPreallarme.ToString(), fstd));
+                        table.AddCell(cell);
+                        cell = new Cell(new Phrase(c.SogliaAllarme.ToString(), fstd));
+                        table.AddCell(cell);
                         cell = new Cell(new Phrase(c.Titolazione, fstd));
                         table.AddCell(cell);
                     }
@@ -395,10 +403,14 @@ namespace S040Configurazione.UserControls
                 }
 
                 document.Close();
+                // Document.Close leaves the file stream open, so it is closed here.
+                fs.Close();
                 return true;
             }
             catch (Exception err)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 S040Configurazione.App.log.WriteLog(GetType().Name, "StampaScheda", "Errore nella stampa", err);
                 // Returning false lets Stampa show the ErroreStampa message instead of opening the
                 // file.

@@ -252,12 +252,13 @@ namespace S040Configurazione.UserControls
                         }
                     }
 
-                    // NA clears the zone both in the cell and in the data. A sensor counts as
-                    // enabled exactly when its model is not NA.
+                    // NA clears the zone in the cell, in the data and in the zone's sensor list.
+                    // A sensor counts as enabled exactly when its model is not NA.
                     if (((Sensore)e.Row.Item).MSensore == ModelloSensore.NA)
                     {
                         DataGridCell dgCell = Globals.GetCell(dgrSensori, e.Row, (int)Colonne.Zona);
                         dgCell.Content = "0";
+                        if (s.NumZona != 0) linea.GetZoneFromNum(s.NumZona).Sensori.Remove(((Sensore)e.Row.Item).NumSensore);
                         ((Sensore)e.Row.Item).NumZona = s.NumZona = 0;
                     }
                     ((Sensore)e.Row.Item).Abilitato = s.Abilitato = (((Sensore)e.Row.Item).MSensore != ModelloSensore.NA);
@@ -345,6 +346,8 @@ namespace S040Configurazione.UserControls
         /// </summary>
         private bool StampaSensori(string path)
         {
+            Document document = null;
+            FileStream fs = null;
             try
             {
                 string linea = "";
@@ -355,10 +358,10 @@ namespace S040Configurazione.UserControls
                     linea = " - " + this.FindResource("Ucc.Linea2");
                 string titolo = this.FindResource("Sensori") + " " + this.FindResource("Scheda") + " " + this.scheda.NomeScheda + linea;
 
-                Document document = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                document = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage evento = new pdfPage(titolo, this, true);
                 // FileMode.Create overwrites an existing file with the same name.
-                PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
                 writer.PageEvent = evento;
 
                 document.Open();
@@ -406,10 +409,14 @@ namespace S040Configurazione.UserControls
                 }
 
                 document.Close();
+                // Document.Close leaves the file stream open, so it is closed here.
+                fs.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaSensori", "Errore nella stampa", ex);
                 return false;
             }
