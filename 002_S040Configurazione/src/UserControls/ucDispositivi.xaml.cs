@@ -416,24 +416,10 @@ namespace S040Configurazione.UserControls
                         }
                         else
                         {
-                            // The channel list is rebuilt for the chosen model's channel count.
-                            // This replaces the ItemsSource of the whole column, so every row's
-                            // combo offers the same list afterwards.
-                            DataGridComboBoxColumn dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata1];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo),(ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata2];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata3];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata4];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
-                            dcb = (DataGridComboBoxColumn)dgrDispositivi.Columns[(int)Colonne.NumCanaleFormulaCablata5];
-                            dcb.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
-
+                            // The channel list for the chosen model's channel count is given to
+                            // this row's combo only, when its channel cell is edited
+                            // (dgrDispositivi_PreparingCellForEdit); the columns keep the whole
+                            // list for the other rows.
                             // After a valid model change every channel selection is reset to
                             // channel 1. The formulas and delays are left as they were.
                             DataGridCell c = Globals.GetCell(dgrDispositivi, e.Row, (int)Colonne.NumCanaleFormulaCablata1);
@@ -594,6 +580,30 @@ namespace S040Configurazione.UserControls
             }
         }
 
+        private void dgrDispositivi_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
+        {
+            try
+            {
+                // A channel combo offers only the channels of its own row's model. The current
+                // value is set again after ItemsSource so it is looked up in the narrowed list.
+                if (e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata1 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata2 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata3 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata4 ||
+                    e.Column.DisplayIndex == (int)Colonne.NumCanaleFormulaCablata5)
+                {
+                    ComboBox comboBox = (ComboBox)e.EditingElement;
+                    object canale = comboBox.SelectedValue;
+                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
+                    comboBox.SelectedValue = canale;
+                }
+            }
+            catch (Exception ex)
+            {
+                App.log.WriteLog(this.GetType().Name, "dgrDispositivi_PreparingCellForEdit", "Errore", ex);
+            }
+        }
+
         /// <summary>
         /// NuovaFormula returning false means the formula window is never shown. After the dialog
         /// closes, the control is reloaded so the new formula appears in the formula combos.
@@ -648,6 +658,8 @@ namespace S040Configurazione.UserControls
 
         private bool StampaDispositivi(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
                 string ids = "";
@@ -663,9 +675,10 @@ namespace S040Configurazione.UserControls
 
                 // A4 landscape with the shared margins. FileMode.Create overwrites an existing
                 // file of the same name.
-                Document doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage pp = new pdfPage(Barcode, this, true);
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = pp;
                 doc.Open();
 
@@ -778,10 +791,13 @@ namespace S040Configurazione.UserControls
                 }
                 #endregion
                 doc.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 // Any failure while building the PDF is logged and reported as false, so Stampa
                 // shows the print error instead of opening the file.
                 App.log.WriteLog(this.GetType().Name, "StampaDispositivi", "Errore nella stampa dei dispositivi", ex);
