@@ -190,10 +190,13 @@ namespace S040Configurazione.UserControls
 
         private bool StampaBilancie(string path)
         {
+            Document doc = null;
+            FileStream fs = null;
             try
             {
-                Document doc = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
-                PdfWriter writer = PdfWriter.GetInstance(doc, new FileStream(path, FileMode.Create));
+                doc = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = new pdfPage(Title, this, true);
                 doc.Open();
                 Font fnt = FontFactory.GetFont(FontFactory.HELVETICA, 8, Font.NORMAL);
@@ -213,10 +216,13 @@ namespace S040Configurazione.UserControls
                 }
                 doc.Add(tbl);
                 doc.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception e)
             {
+                if (doc != null && doc.IsOpen()) doc.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(GetType().Name, "StampaBilancie", "Errore nella stampa", e);
                 return false;
             }

@@ -302,13 +302,16 @@ namespace S040Configurazione.UserControls
         /// </summary>
         private bool StampaCentrale(string path)
         {
+            Document document = null;
+            System.IO.FileStream fs = null;
             try
             {
                 Impianto impianto = Globals.Impianto;
-                Document document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
+                document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
                 pdfPage pdfPage = new pdfPage(Title, this, true);
 
-                PdfWriter writer = PdfWriter.GetInstance(document, new System.IO.FileStream(path, System.IO.FileMode.Create));
+                fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = pdfPage;
                 document.Open();
 
@@ -334,10 +337,13 @@ namespace S040Configurazione.UserControls
                 document.Add(scriviTesto);
 
                 document.Close();
+                fs.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (document != null && document.IsOpen()) document.Close();
+                if (fs != null) fs.Close();
                 App.log.WriteLog(this.GetType().Name, "StampaCentrale", "Errore nella stampa", ex);
                 return false;
             }

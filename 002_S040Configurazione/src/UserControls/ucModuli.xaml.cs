@@ -429,7 +429,8 @@ namespace S040Configurazione.UserControls
                 doc = new iTextSharp.text.Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage page = new pdfPage(titolo, this, true);
                 // FileMode.Create overwrites an existing file of the same name.
-                PdfWriter wri = PdfWriter.GetInstance(doc, fs = new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter wri = PdfWriter.GetInstance(doc, fs);
                 wri.PageEvent = page;
                 doc.Open();
 
@@ -504,7 +505,6 @@ namespace S040Configurazione.UserControls
                 }
 
                 doc.Close();
-                // Document.Close leaves the file stream open, so it is closed here.
                 fs.Close();
 
                 return true;

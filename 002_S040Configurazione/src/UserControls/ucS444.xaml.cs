@@ -617,7 +617,8 @@ namespace S040Configurazione.UserControls
                 document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTop, Globals.MBottom);
                 pdfPage page = new pdfPage(sPageHeaderString, this, true);
                 // FileMode.Create overwrites an existing file of the same name.
-                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = page;
                 document.Open();
 
@@ -697,7 +698,6 @@ namespace S040Configurazione.UserControls
                 document.Add(p);
 
                 document.Close();
-                // Document.Close leaves the file stream open, so it is closed here.
                 fs.Close();
 
                 return true;

@@ -351,7 +351,8 @@ namespace S040Configurazione.UserControls
                 string outputTitle = FindResource("Canali").ToString() + " - 500 " + scheda.NomeScheda;
                 document = new Document(PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
                 pdfPage page = new pdfPage(outputTitle, this, true);
-                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = page;
                 document.Open();
 
@@ -403,7 +404,6 @@ namespace S040Configurazione.UserControls
                 }
 
                 document.Close();
-                // Document.Close leaves the file stream open, so it is closed here.
                 fs.Close();
                 return true;
             }

@@ -361,7 +361,8 @@ namespace S040Configurazione.UserControls
                 document = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage evento = new pdfPage(titolo, this, true);
                 // FileMode.Create overwrites an existing file with the same name.
-                PdfWriter writer = PdfWriter.GetInstance(document, fs = new FileStream(path, FileMode.Create));
+                fs = new FileStream(path, FileMode.Create);
+                PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = evento;
 
                 document.Open();
@@ -409,7 +410,6 @@ namespace S040Configurazione.UserControls
                 }
 
                 document.Close();
-                // Document.Close leaves the file stream open, so it is closed here.
                 fs.Close();
                 return true;
             }
