@@ -215,7 +215,7 @@ namespace S040Configurazione.Classi
             ms.Messaggio = mess;
             // The board is expected to echo the message with DVB in place of DPB and "*)" in place
             // of the closing "0)".
-            ms.Risposta = ms.Messaggio.Replace("DPB", "DVB").Replace("0)", "*)");
+            ms.Risposta = ms.Messaggio.Substring(0, 4) + "DVB" + ms.Messaggio.Substring(7).Replace("0)", "*)");
             return ms;
         }
 

@@ -402,9 +402,9 @@ namespace S040Configurazione.Classi
             messaggio.Messaggio += titolazione.PadRight(21, ' ');
             messaggio.Messaggio += "0)";
 
-            // In the expected echo, DPB becomes DVB and the filler "0)" becomes "*)". The
-            // replacements also hit any match inside the title.
-            messaggio.Risposta = messaggio.Messaggio.Replace("DPB", "DVB").Replace("0)", "*)");
+            // In the expected echo, DPB becomes DVB and the filler "0)" becomes "*)". A "0)" inside
+            // the title becomes "*)" too, which still matches the echoed "0".
+            messaggio.Risposta = messaggio.Messaggio.Substring(0, 4) + "DVB" + messaggio.Messaggio.Substring(7).Replace("0)", "*)");
             return messaggio;
         }
         public MessRisp CreaMessaggioDownload(string prefisso)

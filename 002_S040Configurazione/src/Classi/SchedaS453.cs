@@ -109,7 +109,7 @@ namespace S040Configurazione.Classi
             char[] ric = msgRicevuto.ToCharArray();
 
             //verifico che inizi con (
-            if (ric[0] != '(')
+            if (ric.Length < 9 || ric[0] != '(')
                 return false;
 
             //verifico che la scheda sia quella corretta
