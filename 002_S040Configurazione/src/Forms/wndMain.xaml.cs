@@ -175,6 +175,8 @@ namespace S040Configurazione.Forms
                 f.ApriCentrale();
                 f.parent = this;
 
+                AbilitaElementi(true);
+
                 mdiCentrale = f;
                 // Marks the plant as unsaved so the first save asks for a file name.
                 nuovaConfigurazione = true;
@@ -418,10 +420,11 @@ namespace S040Configurazione.Forms
                 mf.CheckPathExists = true;
                  if (mf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
+                    // Read first, so a file that fails to load leaves the open plant and its flag as
+                    // they were.
+                    Impianto caricato = Classi.Globals.DeserializeFromXml(mf.FileName);
                     nuovaConfigurazione = false;
-                    Classi.Globals.Impianto = new Impianto();
-                    
-                    Classi.Globals.Impianto = Classi.Globals.DeserializeFromXml(mf.FileName);
+                    Classi.Globals.Impianto = caricato;
 
                     Classi.Globals.Impianto.PercorsoFile = mf.FileName;
                      Classi.Globals.Impianto.NomeFile = Path.GetFileName(Classi.Globals.Impianto.PercorsoFile);
@@ -505,7 +508,10 @@ namespace S040Configurazione.Forms
                         Classi.Globals.Impianto.PercorsoFile = mf.FileName;
                         Classi.Globals.Impianto.NomeFile = Path.GetFileName(Classi.Globals.Impianto.PercorsoFile);
 
-                        Classi.Globals.SerializeToXml(Classi.Globals.Impianto);
+                        if (!Classi.Globals.SerializeToXml(Classi.Globals.Impianto))
+                        {
+                            throw new Exception();
+                        }
 
                         // The "C_" name matches no board or line node, so the rebuilt tree selects
                         // the root.
@@ -520,7 +526,10 @@ namespace S040Configurazione.Forms
                 }
                 else
                 {
-                    Classi.Globals.SerializeToXml(Classi.Globals.Impianto);
+                    if (!Classi.Globals.SerializeToXml(Classi.Globals.Impianto))
+                    {
+                        throw new Exception();
+                    }
                   
                     PopolaAlbero("C_" + Classi.Globals.Impianto.NomeCentrale);
                 }
@@ -528,6 +537,7 @@ namespace S040Configurazione.Forms
             }
             catch (Exception)
             {
+                MessageBox.Show(FindResource("ErroreSalvataggio").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
         }
@@ -1558,11 +1568,12 @@ namespace S040Configurazione.Forms
             }
             else
             {
+                // The root has no menu, so the board or line menu of an earlier right click goes.
+                menuAlbero.ContextMenu = null;
                 if (row_clicked.Name.Substring(0, 1) == "C")
                 {
                     return;
                 }
-                menuAlbero.ContextMenu = null;
             }
         }
         /// <summary>
