@@ -144,8 +144,8 @@ namespace S040Configurazione.UserControls
         public event downloadEnded DownloadEnded;
 
         /// <summary>
-        /// Called from the serial receive thread as well. Off the UI thread it re-enters itself
-        /// through a synchronous Dispatcher.Invoke, so the caller waits until the label is set.
+        /// Off the UI thread it re-enters itself through a synchronous Dispatcher.Invoke, so the
+        /// caller waits until the label is set.
         /// </summary>
         private void ImpostalblCentrale(string messaggio)
         {
@@ -397,7 +397,7 @@ namespace S040Configurazione.UserControls
                 }
                 // A Yes resets the counter. The second check below then fails and the current
                 // frame is resent.
-                if (MessageBox.Show("Non risponde, riprovo ?", App.App_Name, MessageBoxButton.YesNo, MessageBoxImage.Asterisk) ==
+                if (MessageBox.Show(s, App.App_Name, MessageBoxButton.YesNo, MessageBoxImage.Asterisk) ==
                     MessageBoxResult.Yes)
                 {
                     numTentativi = 0;
@@ -419,6 +419,7 @@ namespace S040Configurazione.UserControls
                 pausa = false;
                 serPort.DiscardOutBuffer();
                 serPort.DiscardInBuffer();
+                serPort.Close();
             }
             else
             {
@@ -526,6 +527,11 @@ namespace S040Configurazione.UserControls
                 else
                 {
                     pausa = false;
+                    // Data received during the pause closed the port.
+                    if (!serPort.IsOpen)
+                    {
+                        serPort.Open();
+                    }
                     InviaMessaggio();
                 }
                 // Both counters start from zero for a new session and also when resuming from
@@ -544,7 +550,7 @@ namespace S040Configurazione.UserControls
 
         /// <summary>
         /// Pausing also clears bInComunicazione. Any data that arrives while paused makes the
-        /// receive handler close the port.
+        /// receive handler close the port, and resuming opens it again.
         /// </summary>
         private void btnPausa_Click(object sender, RoutedEventArgs e)
         {
@@ -560,6 +566,7 @@ namespace S040Configurazione.UserControls
             {
                 serPort.DiscardInBuffer();
                 serPort.DiscardOutBuffer();
+                serPort.Close();
             }
             AbilitaComunicazione(false, false);
             pausa = false;
@@ -569,11 +576,19 @@ namespace S040Configurazione.UserControls
         }
 
         /// <summary>
-        /// Raised by SerialPort on a worker thread. Bytes are accumulated in comandoRic until a
-        /// full frame is present.
+        /// Raised by SerialPort on a worker thread, it re-enters itself on the UI thread through
+        /// Dispatcher.BeginInvoke, so the reply, the timeout timer and the screen share one thread
+        /// and the worker never waits for the UI. Bytes are accumulated in comandoRic until a full
+        /// frame is present.
         /// </summary>
         private void DataReceivedHandler(object sender, SerialDataReceivedEventArgs e)
         {
+            if (Thread.CurrentThread != Dispatcher.Thread)
+            {
+                SerialDataReceivedEventHandler d = DataReceivedHandler;
+                Dispatcher.BeginInvoke(d, new object[] {sender, e});
+                return;
+            }
             try
             {
                 var sp = (SerialPort) sender;
@@ -666,6 +681,7 @@ namespace S040Configurazione.UserControls
                         {
                             serPort.DiscardOutBuffer();
                             serPort.DiscardInBuffer();
+                            serPort.Close();
                             ImpostaPulsanti("");
                             tmrComunicazione.Stop();
                             App.log.WriteLog("Errore, " + numTentativi + " tentativi");
@@ -801,19 +817,19 @@ namespace S040Configurazione.UserControls
         }
 
         /// <summary>
-        /// The file goes in the application folder and is opened with its associated program. "hh"
-        /// is the 12-hour clock with no AM/PM marker, both in the file name and in the event times.
+        /// The file goes in the application folder and is opened with its associated program. "HH"
+        /// is the 24-hour clock, both in the file name and in the event times.
         /// </summary>
         private void SaveFileArchivio()
         {
-            string path = System.Windows.Forms.Application.StartupPath + "\\archivio_" + DateTime.Now.ToString("ddMMyyyyhhmmss") + ".txt";
+            string path = System.Windows.Forms.Application.StartupPath + "\\archivio_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
             StreamWriter sw = File.CreateText(path);
             foreach (Archivio.ItemArchivio v in Archivio.ItemCollection)
             {
                 // Each line is a 3-digit number, the event time and the description, separated by
                 // tabs.
                 sw.WriteLine(v.Numero.ToString("000") + '\t' +
-                             v.DataEvento.ToString("dd/MM/yyyy hh:mm:ss") + '\t' +
+                             v.DataEvento.ToString("dd/MM/yyyy HH:mm:ss") + '\t' +
                              v.DescrizioneEvento);
             }
             sw.Close();
@@ -906,6 +922,11 @@ namespace S040Configurazione.UserControls
                 else
                 {
                     pausa = false;
+                    // Data received during the pause closed the port.
+                    if (!serPort.IsOpen)
+                    {
+                        serPort.Open();
+                    }
                     InviaMessaggio();
                 }
                 numTentativi = 0;
@@ -978,6 +999,11 @@ namespace S040Configurazione.UserControls
                 else
                 {
                     pausa = false;
+                    // Data received during the pause closed the port.
+                    if (!serPort.IsOpen)
+                    {
+                        serPort.Open();
+                    }
                     InviaMessaggio();
                 }
                 numTentativi = 0;
