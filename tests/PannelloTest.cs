@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -204,6 +205,52 @@ namespace Tests
             Assert.Equal("mbb", Viewer.scheda);
             Clic(Bottone(v, 5));
             Assert.Equal("(mbbDQBD2005)", Comando);
+        }
+
+        [Fact]
+        public void UnaPortaMancanteLasciaSpentoEIThreadDellaPortaNonAspettanoLaUI()
+        {
+            Viewer v = NuovoViewer();
+            SerialPort com = Campo<SerialPort>(v, "COM");
+            com.PortName = "/dev/ttyNessuna";
+            Campo<RadioButton>(v, "rbOn").Checked = true;
+            Assert.True(Campo<RadioButton>(v, "rbOff").Checked);
+            Assert.False(com.IsOpen);
+
+            // dal thread del timer o della seriale: nessuna attesa della UI, che in COM.Close
+            // aspetterebbe la seriale, e nessun controllo toccato fuori dal suo thread
+            foreach (Control c in new Control[] { v, Campo<PictureBox>(v, "picRun"), Campo<Label>(v, "txtMonitor"), Bottone(v, 1) })
+                Chiama(c, "CreateHandle");
+            bool verifica = Control.CheckForIllegalCrossThreadCalls;
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Exception errore = null;
+                System.Threading.Thread t = new System.Threading.Thread(() =>
+                {
+                    try
+                    {
+                        Chiama(v, "GoRun", 1);
+                        Chiama(v, "SetMonitor", "(mba99QD10)");
+                        Chiama(v, "SetValue", 1, 'F');
+                    }
+                    catch (Exception ex)
+                    {
+                        errore = ex;
+                    }
+                });
+                t.Start();
+                Assert.True(t.Join(3000));
+                Assert.Null(errore);
+                Application.DoEvents();
+                Assert.Equal("(mba99QD10)", Campo<Label>(v, "txtMonitor").Text);
+                Assert.Equal(Color.Red, Bottone(v, 1).BackColor);
+                Assert.NotNull(Campo<PictureBox>(v, "picRun").Image);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = verifica;
+            }
         }
     }
 }

@@ -142,7 +142,15 @@ namespace Pannello
             {
                 if (!COM.IsOpen)
                 {
-                    COM.Open();
+                    try
+                    {
+                        COM.Open();
+                    }
+                    catch
+                    {
+                        // A missing or busy port leaves the panel Off.
+                        rbOff.Checked = true;
+                    }
                 }
             }
             else
@@ -255,22 +263,26 @@ namespace Pannello
         #region GESTIONE SERIAL COMMUNICATION
         private void SendRequest()
         {
-            if (Command == string.Empty)
+            // The timer and the serial thread both send: one at a time.
+            lock (COM)
             {
-                string _Command = "(" + scheda + "99QD" + linea + numero + ")";
-                _Command = _Command + GetCRC(_Command);
-                COM.Write(_Command);
-            }
-            else
-            {
-                Command = Command + GetCRC(Command);
-                COM.Write(Command);
-                // Cleared after sending so the next call goes back to polling. A command queued
-                // twice before a send keeps only the last one.
-                Command = string.Empty;
-            }
+                if (Command == string.Empty)
+                {
+                    string _Command = "(" + scheda + "99QD" + linea + numero + ")";
+                    _Command = _Command + GetCRC(_Command);
+                    COM.Write(_Command);
+                }
+                else
+                {
+                    Command = Command + GetCRC(Command);
+                    COM.Write(Command);
+                    // Cleared after sending so the next call goes back to polling. A command queued
+                    // twice before a send keeps only the last one.
+                    Command = string.Empty;
+                }
 
-            MainTimer.Enabled = true;
+                MainTimer.Enabled = true;
+            }
         }
 
         private void SendRequest(int Num_device)
@@ -351,7 +363,13 @@ namespace Pannello
 
         private void GoRun(int stato)
         {
-            if (stato > 0)
+            // Called from the timer and serial threads: the image is set on the UI thread.
+            if (picRun.InvokeRequired)
+            {
+                MethodInvoker setRun = delegate { GoRun(stato); };
+                BeginInvoke(setRun);
+            }
+            else if (stato > 0)
             {
                 // Frames "_0" to "_5" cycle; the counter wraps after 5.
                 if (current_run > 5) current_run = 0;
@@ -470,9 +488,9 @@ namespace Pannello
             if (flatButton.InvokeRequired)
             {
                 MethodInvoker setStato = delegate { SetValue(number, stato); };
-                // BeginInvoke followed by EndInvoke makes the serial thread wait until the UI
-                // thread has updated the button.
-                EndInvoke(BeginInvoke(setStato));
+                // The serial thread does not wait for the UI thread, which may itself be waiting
+                // in COM.Close for the serial thread.
+                BeginInvoke(setStato);
             }
             else
             {
@@ -497,7 +515,7 @@ namespace Pannello
             if (txtMonitor.InvokeRequired)
             {
                 if (Imonitoring == null) Imonitoring = () => SetMonitor(data);
-                EndInvoke(BeginInvoke(Imonitoring));
+                BeginInvoke(Imonitoring);
             }
             else
             {
