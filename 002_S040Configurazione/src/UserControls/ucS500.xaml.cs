@@ -233,6 +233,10 @@ namespace S040Configurazione.UserControls
                                 this.dgrCanali.ItemsSource = null;
                                 this.dgrCanali.ItemsSource = scheda.Canali;
                             }
+                            else
+                            {
+                                tb.Text = v.ToString();
+                            }
                             aggiornaDS = true;
                         }
                         if (e.Column.DisplayIndex == (int)ucS500.Colonne.SogliaPreallarme)
@@ -265,12 +269,17 @@ namespace S040Configurazione.UserControls
                                 }
                             }
                             // Rebinding when the value changed replaces the typed text with the
-                            // clamped value.
+                            // clamped value. When it did not, the text is set to it, so the edit
+                            // commit stores the clamped value and not the typed one.
                             if (l.SogliaPreallarme != v)
                             {
                                 l.SogliaPreallarme = v;
                                 this.dgrCanali.ItemsSource = null;
                                 this.dgrCanali.ItemsSource = scheda.Canali;
+                            }
+                            else
+                            {
+                                tb.Text = v.ToString();
                             }
                             aggiornaDS = true;
                         }
@@ -303,6 +312,10 @@ namespace S040Configurazione.UserControls
                                 l.SogliaAllarme = v;
                                 this.dgrCanali.ItemsSource = null;
                                 this.dgrCanali.ItemsSource = scheda.Canali;
+                            }
+                            else
+                            {
+                                tb.Text = v.ToString();
                             }
                             aggiornaDS = true;
                         }
