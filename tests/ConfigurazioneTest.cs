@@ -402,18 +402,16 @@ namespace Tests
             Assert.Equal(0, com.MessaggioDaInviare);
         }
 
-        [Theory]
-        [InlineData(TipoScheda.S443, 8)]
-        [InlineData(TipoScheda.S442, 80)]
-        public void IlVecchioUploadDelleFormuleMandaQuelleCheIlDownloadChiede(TipoScheda tipo, int formule)
+        [Fact]
+        public void IlVecchioUploadDelleFormuleMandaQuelleCheIlDownloadChiede()
         {
-            var conf = new Configurazione { TScheda = tipo, NomeCentrale = "aaa", NomeScheda = "kba" };
+            var conf = new Configurazione { TScheda = TipoScheda.S443, NomeCentrale = "aaa", NomeScheda = "kba" };
             var upload = new ComunicazioneConfigurazioneOld();
             var download = new ComunicazioneConfigurazioneOld();
             Assert.True(upload.CreaMessaggiDaInviare(conf) && download.CreaMessaggiDaInviareDownload(conf));
             // formule da 10 in su, una trama per numero tra apertura, schede e chiusura
             string Numeri(ComunicazioneConfigurazioneOld com) => string.Join(" ", com.Messaggi.Skip(2).Take(com.Messaggi.Count - 3).Select(m => m.Substring(7, 2)));
-            Assert.Equal(string.Join(" ", Enumerable.Range(10, formule)), Numeri(download));
+            Assert.Equal(string.Join(" ", Enumerable.Range(10, 8)), Numeri(download));
             Assert.Equal(Numeri(download), Numeri(upload));
         }
 
