@@ -97,14 +97,8 @@ namespace Pannello
             // Subscribed before opening, so no bytes arrive without a handler.
             COM.DataReceived += ComDataReceived; // imposto gestore dell'evento
 
-            try
-            {
-                rbOn.Checked = true;
-            }
-            catch
-            {
-                rbOff.Checked = true;
-            }
+            // A port that fails to open leaves the panel Off (rbOnOff_CheckedChanged).
+            rbOn.Checked = true;
 
             MainTimer.Interval = Timeout;
             MainTimer.AutoReset = true;
