@@ -151,11 +151,11 @@ namespace S040Configurazione.Classi
             {
                 s += de.Key.ToString();
             }
-            int num1, num2;
+            int totaleSchede, i;
             // Pads with "---" up to 7 slots in seven-board mode and 26 otherwise, e.g. 4 boards in
             // seven-board mode add 3. With more boards than slots nothing is padded and every name
             // is still sent.
-            for (num1 = this.ModSetteSchede ? 7 : 26, num2 = schede.Count; num2 < num1; num2++)
+            for (totaleSchede = this.ModSetteSchede ? 7 : 26, i = schede.Count; i < totaleSchede; i++)
             {
                 s += "---";
             }
