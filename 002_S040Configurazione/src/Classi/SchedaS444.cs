@@ -163,9 +163,8 @@ namespace S040Configurazione.Classi
         {
             string cmd = "";
             MessRisp m = new MessRisp();
-            int ore, min;
-            ore = min = 0;
-            int temp = 0;
+            int minuti = 0;
+            int secondi = 0;
             char temp1 = '0', temp2 = '0';
 
             // EV01 eliminato dalla caldaia ( VERSIONE NUOVA )
@@ -205,29 +204,29 @@ namespace S040Configurazione.Classi
             if (tAttuatori == TipoAttuatori.Elettroesplodenti)
             {
                 //ritardo est CAMPO OBBLIGATORIO
-                Globals.GetMinSecFromSec(tempoEvacuazione, ref ore, ref min);
+                Globals.GetMinSecFromSec(tempoEvacuazione, ref minuti, ref secondi);
                 // Each time becomes two characters, '0' plus each value from GetMinSecFromSec. A
                 // value of 10 would give ':'.
-                cmd += (char)(48 + ore) + ((char)(48 + min)).ToString();
+                cmd += (char)(48 + minuti) + ((char)(48 + secondi)).ToString();
 
 
             }
             else
             {
                 //ritardo EV1
-                Globals.GetMinSecFromSec(ritardoEV1, ref min, ref temp);
-                cmd += (char)(48 + min) + ((char)(48 + temp)).ToString();
+                Globals.GetMinSecFromSec(ritardoEV1, ref minuti, ref secondi);
+                cmd += (char)(48 + minuti) + ((char)(48 + secondi)).ToString();
             }
 
-            Globals.GetMinSecFromSec(durataEV1, ref min, ref temp);
-            cmd += (char)(48 + min) + ((char)(48 + temp)).ToString();
+            Globals.GetMinSecFromSec(durataEV1, ref minuti, ref secondi);
+            cmd += (char)(48 + minuti) + ((char)(48 + secondi)).ToString();
 
             //OBSOLETI ma OBBLIGATORI TEMPI EV2
-            Globals.GetMinSecFromSec(ritardoEV2, ref min, ref temp);
-            cmd += (char)(48 + min) + ((char)(48 + temp)).ToString();
+            Globals.GetMinSecFromSec(ritardoEV2, ref minuti, ref secondi);
+            cmd += (char)(48 + minuti) + ((char)(48 + secondi)).ToString();
 
-            Globals.GetMinSecFromSec(durataEV2, ref min, ref temp);
-            cmd += (char)(48 + min) + ((char)(48 + temp)).ToString();
+            Globals.GetMinSecFromSec(durataEV2, ref minuti, ref secondi);
+            cmd += (char)(48 + minuti) + ((char)(48 + secondi)).ToString();
 
             //formula cablata
             cmd += (char)(48 + numFormulaCablata);
@@ -237,11 +236,11 @@ namespace S040Configurazione.Classi
             cmd += unita.PadRight(3, '0');
 
             //linea
-            cmd += (char)(48 + numLinea); ;
+            cmd += (char)(48 + numLinea);
 
             //numzona
-            temp1 = (char)(48 + (int)numZona / 10);
-            temp2 = (char)(48 + (int)numZona % 10);
+            temp1 = (char)(48 + numZona / 10);
+            temp2 = (char)(48 + numZona % 10);
             cmd += temp1 + temp2.ToString();
 
             //operatore ingressi
@@ -273,8 +272,8 @@ namespace S040Configurazione.Classi
             }
             else
             {
-                temp1 = (char)(48 + (int)formula1 / 10);
-                temp2 = (char)(48 + (int)formula1 % 10);
+                temp1 = (char)(48 + formula1 / 10);
+                temp2 = (char)(48 + formula1 % 10);
             }
             cmd += temp1 + temp2.ToString();
 
