@@ -122,11 +122,11 @@ namespace S040Configurazione.Classi
             if (msgRicevuto.Substring(4, 4) == "DVBO")
             {
                 //verifico che ms.messaggio[8] corrisponda al numero output del mess ricevuto
-                int ntermico = ric[8] - 48;
-                if (ntermico >= 0 && ntermico <= 8 &&
+                int numOutput = ric[8] - 48;
+                if (numOutput >= 0 && numOutput <= 8 &&
                     ms.Messaggio.ToCharArray()[8] == ric[8])
                 {
-                    if (uscite[ntermico - 1].RiceviMessaggioDownload(msgRicevuto) == false)
+                    if (uscite[numOutput - 1].RiceviMessaggioDownload(msgRicevuto) == false)
                         return false;
                 }
                 else
