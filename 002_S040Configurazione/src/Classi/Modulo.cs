@@ -190,13 +190,13 @@ namespace S040Configurazione.Classi
             val3 = formula5 % 10;
             mess += ((char)(val2 + 48)).ToString();
             mess += ((char)(val3 + 48)).ToString();
-            int v1 = 0;
-            int v2 = 0;
+            int minuti = 0;
+            int secondi = 0;
             // Both parts go out as single characters offset from '0'. The parser rebuilds the
             // seconds with GetSecFromMinSec from the same two positions.
-            Globals.GetMinSecFromSec(ritardoAttivazione, ref v1, ref v2);
-            mess += ((char)(v1 + 48)).ToString();
-            mess += ((char)(v2 + 48)).ToString();
+            Globals.GetMinSecFromSec(ritardoAttivazione, ref minuti, ref secondi);
+            mess += ((char)(minuti + 48)).ToString();
+            mess += ((char)(secondi + 48)).ToString();
             // The flag is inverted on the wire: '0' means enabled.
             if (abilitato == true)
             {
@@ -299,14 +299,14 @@ namespace S040Configurazione.Classi
                 }
                 // Digits are not range-checked. A non-digit character yields an out-of-range
                 // number rather than a failure.
-                numZona = ((int)(app[13] - 48)) * 10 + (int)(app[14] - 48);
-                formula1 = ((int)(app[15] - 48)) * 10 + (int)(app[16] - 48);
-                formula2 = ((int)(app[17] - 48)) * 10 + (int)(app[18] - 48);
-                formula3 = ((int)(app[19] - 48)) * 10 + (int)(app[20] - 48);
-                formula4 = ((int)(app[21] - 48)) * 10 + (int)(app[22] - 48);
-                formula5 = ((int)(app[23] - 48)) * 10 + (int)(app[24] - 48);
+                numZona = (app[13] - 48) * 10 + (app[14] - 48);
+                formula1 = (app[15] - 48) * 10 + (app[16] - 48);
+                formula2 = (app[17] - 48) * 10 + (app[18] - 48);
+                formula3 = (app[19] - 48) * 10 + (app[20] - 48);
+                formula4 = (app[21] - 48) * 10 + (app[22] - 48);
+                formula5 = (app[23] - 48) * 10 + (app[24] - 48);
 
-                ritardoAttivazione = Globals.GetSecFromMinSec(((int)(app[25] - 48)), (int)(app[26] - 48));
+                ritardoAttivazione = Globals.GetSecFromMinSec(app[25] - 48, app[26] - 48);
                 if (app[27] == '0')
                     abilitato = true;
                 else
