@@ -199,20 +199,20 @@ namespace S040Configurazione.Classi
                     elem.Riga = i;
                     elem.Scheda = nomeScheda;
                     car = Convert.ToChar(messaggio.Substring((x + 1), 1));
-                    elem.Linea = ((int)(car & 7) + 1);
+                    elem.Linea = ((car & 7) + 1);
                     elem.TAllarme = Globals.CharToTipoAllarme((char)(car & 112));
                     elem.Zona = (Convert.ToChar(messaggio.Substring((x + 2), 1)) - 48);
                     pb = Convert.ToChar(messaggio.Substring((x + 3), 1));
-                    if (((int)(pb & 3) == 2))
+                    if (((pb & 3) == 2))
                     {
                         elem.ParentesiAperta = "(";
                     }
-                    if (((int)(pb & 3) == 3))
+                    if (((pb & 3) == 3))
                     {
                         elem.ParentesiChiusa = ")";
                     }
                     elem.TOperatore = Globals.CharToTipoOperatore((char)(pb & 16));
-                    if (((int)(pb & 32) == 32))
+                    if (((pb & 32) == 32))
                     {
                         elem.TOperatore = TipoOperatore.NA;
                         elem.FineFormula = true;
