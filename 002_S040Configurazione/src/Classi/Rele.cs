@@ -179,7 +179,7 @@ namespace S040Configurazione.Classi
 
         public MessRisp CreaMessaggioDownload(string nomeScheda)
         {
-            string mess = "(" + nomeScheda + "DQBR" + ((char)(48 + numRele)) + ")"; ;
+            string mess = "(" + nomeScheda + "DQBR" + ((char)(48 + numRele)) + ")";
             MessRisp ms = new MessRisp();
             ms.Messaggio = mess;
             ms.Risposta = "";
