@@ -457,17 +457,17 @@ namespace S040Configurazione.Classi
         {
             get
             {
-                string chiudi = "";
+                string elenco = "";
                 dispositivi.Sort();
                 foreach (int num in dispositivi)
                 {
-                    chiudi += num + ", ";
+                    elenco += num + ", ";
                 }
                 // Drops the trailing ", " left by the loop.
-                if (chiudi.Length >= 2)
-                    chiudi = chiudi.Substring(0, (chiudi.Length - 2));
+                if (elenco.Length >= 2)
+                    elenco = elenco.Substring(0, (elenco.Length - 2));
 
-                return chiudi;
+                return elenco;
             }
         }
         /// <summary>
