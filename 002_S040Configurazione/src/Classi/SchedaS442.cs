@@ -203,12 +203,12 @@ namespace S040Configurazione.Classi
                 else
                 {
                     //Messaggio per la linea
-                    int indiceLinea = ((int)app[8]) - 48;
+                    int numLinea = ((int)app[8]) - 48;
                     // Character 8 is the line number and must equal the one in the request. Line n
                     // is stored at index n - 1.
-                    if (indiceLinea >= 0 && indiceLinea <= 2 && ms.Messaggio.ToCharArray()[8] == app[8])
+                    if (numLinea >= 0 && numLinea <= 2 && ms.Messaggio.ToCharArray()[8] == app[8])
                     {
-                        if (linee[indiceLinea - 1].RiceviMessaggioDownload(ms, msgRicevuto) == false)
+                        if (linee[numLinea - 1].RiceviMessaggioDownload(ms, msgRicevuto) == false)
                             return false;
                     }
                     else
