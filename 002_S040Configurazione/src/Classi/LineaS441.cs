@@ -166,7 +166,7 @@ namespace S040Configurazione.Classi
             {
                 Char[] chMsgRicevuto, chMessaggioInviato;
                 bool risp;
-                int numDispositivo, numZona;
+                int numRicevuto, numInviato;
 
                 chMsgRicevuto = msgRicevuto.ToCharArray();
                 chMessaggioInviato = ms.Messaggio.ToCharArray();
@@ -178,13 +178,13 @@ namespace S040Configurazione.Classi
                 {
                     case 'D':
                         // Three decimal digits at 9-11: "123" gives 1*100 + 2*10 + 3 = 123.
-                        numDispositivo = ((((chMsgRicevuto[9] - 48) * 100) + ((chMsgRicevuto[10] - 48) * 10)) + (chMsgRicevuto[11] - 48));
-                        numZona = ((((chMessaggioInviato[9] - 48) * 100) + ((chMessaggioInviato[10] - 48) * 10)) + (chMessaggioInviato[11] - 48));
+                        numRicevuto = ((((chMsgRicevuto[9] - 48) * 100) + ((chMsgRicevuto[10] - 48) * 10)) + (chMsgRicevuto[11] - 48));
+                        numInviato = ((((chMessaggioInviato[9] - 48) * 100) + ((chMessaggioInviato[10] - 48) * 10)) + (chMessaggioInviato[11] - 48));
                         // The reply must be for the device that was requested; a mismatch rejects
                         // it.
-                        if ((numZona == numDispositivo))
+                        if ((numInviato == numRicevuto))
                         {
-                            risp = this.dispositivi[(numDispositivo - 1)].RiceviMessaggioDownload(msgRicevuto, this);
+                            risp = this.dispositivi[(numRicevuto - 1)].RiceviMessaggioDownload(msgRicevuto, this);
                         }
                         else
                         {
@@ -193,11 +193,11 @@ namespace S040Configurazione.Classi
                         break;
                     case 'Z':
                         // Zones use two digits at 9-10: "07" gives 7.
-                        numDispositivo = (((chMsgRicevuto[9] - 48) * 10) + (chMsgRicevuto[10] - 48));
-                        numZona = (((chMessaggioInviato[9] - 48) * 10) + (chMessaggioInviato[10] - 48));
-                        if ((numZona == numDispositivo))
+                        numRicevuto = (((chMsgRicevuto[9] - 48) * 10) + (chMsgRicevuto[10] - 48));
+                        numInviato = (((chMessaggioInviato[9] - 48) * 10) + (chMessaggioInviato[10] - 48));
+                        if ((numInviato == numRicevuto))
                         {
-                            risp = this.zone[(numDispositivo - 1)].RiceviMessaggioDownload(msgRicevuto);
+                            risp = this.zone[(numRicevuto - 1)].RiceviMessaggioDownload(msgRicevuto);
                         }
                         else
                         {

@@ -149,9 +149,9 @@ namespace S040Configurazione.Classi
             string msg = "";
 
             msg = "(" + nomeScheda + "DPBZ" + (char)(((int)'0') + NumLinea);
-            foreach (Zona s in zone)
+            foreach (Zona z in zone)
             {
-                messaggi.Add(s.CreaMessaggioUpload(msg));
+                messaggi.Add(z.CreaMessaggioUpload(msg));
             }
         }
         /// <summary>
@@ -182,9 +182,9 @@ namespace S040Configurazione.Classi
             string msg = "";
 
             msg = "(" + nomeScheda + "DQBZ" + (char)(((int)'0') + NumLinea);
-            foreach (Zona s in zone)
+            foreach (Zona z in zone)
             {
-                messaggi.Add(s.CreaMessaggioDownload(msg));
+                messaggi.Add(z.CreaMessaggioDownload(msg));
             }
         }
         /// <summary>
@@ -199,18 +199,18 @@ namespace S040Configurazione.Classi
                 char[] carIndirizzo = ms.Messaggio.ToCharArray();
 
                 bool ok = true;
-                int numSens, numSensOrig;
+                int numRicevuto, numInviato;
                 switch (car[7])
                 {
                     case 'S':
-                        numSens = ((car[9] - '0') * 100) + ((car[10] - '0') * 10) + (car[11] - '0');
-                        numSensOrig = ((carIndirizzo[9] - '0') * 100) + ((carIndirizzo[10] - '0') * 10) + (carIndirizzo[11] - '0');
+                        numRicevuto = ((car[9] - '0') * 100) + ((car[10] - '0') * 10) + (car[11] - '0');
+                        numInviato = ((carIndirizzo[9] - '0') * 100) + ((carIndirizzo[10] - '0') * 10) + (carIndirizzo[11] - '0');
 
-                        if (numSensOrig == numSens)
+                        if (numInviato == numRicevuto)
                         {
                             // Number n maps to index n - 1. A number of 0 or above the list size
                             // throws, and the catch turns that into false.
-                            ok = sensori[numSens - 1].RiceviMessaggioDownload(msgRicevuto, this);
+                            ok = sensori[numRicevuto - 1].RiceviMessaggioDownload(msgRicevuto, this);
                         }
                         else
                         {
@@ -218,12 +218,12 @@ namespace S040Configurazione.Classi
                         }
                         break;
                     case 'M':
-                        numSens = ((car[9] - '0') * 100) + ((car[10] - '0') * 10) + (car[11] - '0');
-                        numSensOrig = ((carIndirizzo[9] - '0') * 100) + ((carIndirizzo[10] - '0') * 10) + (carIndirizzo[11] - '0');
+                        numRicevuto = ((car[9] - '0') * 100) + ((car[10] - '0') * 10) + (car[11] - '0');
+                        numInviato = ((carIndirizzo[9] - '0') * 100) + ((carIndirizzo[10] - '0') * 10) + (carIndirizzo[11] - '0');
 
-                        if (numSensOrig == numSens)
+                        if (numInviato == numRicevuto)
                         {
-                            ok = moduli[numSens - 1].RiceviMessaggioDownload(msgRicevuto, this);
+                            ok = moduli[numRicevuto - 1].RiceviMessaggioDownload(msgRicevuto, this);
                         }
                         else
                         {
@@ -231,12 +231,12 @@ namespace S040Configurazione.Classi
                         }
                         break;
                     case 'Z':
-                        numSens = ((car[9] - '0') * 10) + (car[10] - '0');
-                        numSensOrig = ((carIndirizzo[9] - '0') * 10) + (carIndirizzo[10] - '0');
+                        numRicevuto = ((car[9] - '0') * 10) + (car[10] - '0');
+                        numInviato = ((carIndirizzo[9] - '0') * 10) + (carIndirizzo[10] - '0');
 
-                        if (numSensOrig == numSens)
+                        if (numInviato == numRicevuto)
                         {
-                            ok = zone[numSens - 1].RiceviMessaggioDownload(msgRicevuto);
+                            ok = zone[numRicevuto - 1].RiceviMessaggioDownload(msgRicevuto);
                         }
                         else
                         {
