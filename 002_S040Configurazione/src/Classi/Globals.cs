@@ -361,10 +361,10 @@ namespace S040Configurazione.Classi
             // Depth-first: each child's whole subtree is searched before its next sibling.
             for (int i = 0; i < count; i++)
             {
-                Visual result1 = (Visual)VisualTreeHelper.GetChild(parent, i);
-                result = result1 as T;
+                Visual child = (Visual)VisualTreeHelper.GetChild(parent, i);
+                result = child as T;
                 if (result == null)
-                    result = GetVisualChild<T>(result1);
+                    result = GetVisualChild<T>(child);
                 if (result != null)
                     break;
             }
@@ -562,15 +562,15 @@ namespace S040Configurazione.Classi
         {
             try
             {
-                TreeViewItem lvWrapPanel = new TreeViewItem();
+                TreeViewItem nodo = new TreeViewItem();
                 StackPanel spPanel = new StackPanel();
                 if (iconName != null)
                 {
                     spPanel.Orientation = Orientation.Horizontal;
-                    System.Windows.Controls.Image ilvImmaginaLinea = new System.Windows.Controls.Image();
-                    ilvImmaginaLinea.Height = dimIcon;
-                    ilvImmaginaLinea.Source = Globals.GetResourceImageSource(iconName);
-                    spPanel.Children.Add(ilvImmaginaLinea);
+                    System.Windows.Controls.Image icona = new System.Windows.Controls.Image();
+                    icona.Height = dimIcon;
+                    icona.Source = Globals.GetResourceImageSource(iconName);
+                    spPanel.Children.Add(icona);
                 }
                 // A null tipo throws, which shows a message box and returns null. A non-empty tipo
                 // puts the type above the header on two lines.
@@ -582,11 +582,11 @@ namespace S040Configurazione.Classi
                 {
                     spPanel.Children.Add(new TextBlock(new Run("  " + tipo + "\r\n  " + header)));
                 }
-                lvWrapPanel.Header = spPanel;
+                nodo.Header = spPanel;
                 // The Name setter rejects strings that are not valid element names. That error is
                 // also caught and returns null.
-                lvWrapPanel.Name = nome;
-                return lvWrapPanel;
+                nodo.Name = nome;
+                return nodo;
             }
             catch (System.Exception ex)
             {
@@ -795,8 +795,8 @@ namespace S040Configurazione.Classi
                 switch (scheda.TScheda)
                 {
                     case TipoScheda.S441:
-                        SchedaS441 s44 = (SchedaS441)scheda;
-                        foreach (LineaS441 l in s44.Linee)
+                        SchedaS441 s441 = (SchedaS441)scheda;
+                        foreach (LineaS441 l in s441.Linee)
                         {
                             item = new ComboBoxItem();
                             item.Content = l.NumLinea;
@@ -806,8 +806,8 @@ namespace S040Configurazione.Classi
                         break;
 
                     case TipoScheda.S442:
-                        SchedaS442 s45 = (SchedaS442)scheda;
-                        foreach (LineaS442 l in s45.Linee)
+                        SchedaS442 s442 = (SchedaS442)scheda;
+                        foreach (LineaS442 l in s442.Linee)
                         {
                             item = new ComboBoxItem();
                             item.Content = l.NumLinea;
@@ -867,11 +867,11 @@ namespace S040Configurazione.Classi
                 switch (scheda.TScheda)
                 {
                     case TipoScheda.S441:
-                        SchedaS441 s44 = (SchedaS441)scheda;
+                        SchedaS441 s441 = (SchedaS441)scheda;
                         // numLinea is 1-based here. An out-of-range value throws, the exception is
                         // swallowed, and the list comes back empty.
-                        LineaS441 l44 = s44.Linee[numLinea - 1];
-                        foreach (ZonaDispositivo z in l44.Zone)
+                        LineaS441 linea441 = s441.Linee[numLinea - 1];
+                        foreach (ZonaDispositivo z in linea441.Zone)
                         {
                             item = new ComboBoxItem();
                             if (numeroInCombo)
@@ -890,9 +890,9 @@ namespace S040Configurazione.Classi
                         break;
 
                     case TipoScheda.S442:
-                        SchedaS442 s45 = (SchedaS442)scheda;
-                        LineaS442 l45 = s45.Linee[numLinea - 1];
-                        foreach (Zona z in l45.Zone)
+                        SchedaS442 s442 = (SchedaS442)scheda;
+                        LineaS442 linea442 = s442.Linee[numLinea - 1];
+                        foreach (Zona z in linea442.Zone)
                         {
                             item = new ComboBoxItem();
                             if (numeroInCombo)
