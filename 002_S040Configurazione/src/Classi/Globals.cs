@@ -390,8 +390,7 @@ namespace S040Configurazione.Classi
 
                 // Throws if the presenter is still null after scrolling. Returns null if the
                 // column's container is not generated.
-                DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
-                return cell;
+                return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
             return null;
         }
@@ -1002,8 +1001,7 @@ namespace S040Configurazione.Classi
         {
             foreach (TreeViewItem i in ti.Items)
             {
-                bool p = ChildSelected(i);
-                if (p||ti.IsSelected)
+                if (ChildSelected(i)||ti.IsSelected)
                     return true;
             }
             return ti.IsSelected;
@@ -1055,8 +1053,7 @@ namespace S040Configurazione.Classi
         public static int GetSecFromMinSec(int fromMin, int fromSec)
         {
             // Seconds are not range-checked. Example: 1 minute and 75 seconds gives 135.
-            int retVal = fromMin * 60 + fromSec;
-            return retVal;
+            return fromMin * 60 + fromSec;
         }
 
         // Compone la label con la tipologia della scheda
@@ -1149,8 +1146,7 @@ namespace S040Configurazione.Classi
             {
                 // 'b'.ToString() makes the expression string concatenation. With three chars, +
                 // would add their numeric codes instead. Example: S442 gives "jba" through "jbz".
-                string val = charTypeUnit + 'b'.ToString() + ii;
-                combo.Items.Add(val);
+                combo.Items.Add(charTypeUnit + 'b'.ToString() + ii);
                 ii++;
             }
         }
