@@ -46,10 +46,10 @@ namespace S040Configurazione.Classi
         /// Inizializzatore
         /// </summary>
         /// <param name="titoloS">Titolo del documento</param>
-        public pdfPage(String titoloS,FrameworkElement feTmp,Boolean descrImpianto)
+        public pdfPage(String titoloS,FrameworkElement frameworkElement,Boolean descrImpianto)
         {
             titolo = titoloS;
-            fe = feTmp;
+            fe = frameworkElement;
             bDescrImpianto = descrImpianto;
         }
         #endregion
@@ -88,12 +88,11 @@ namespace S040Configurazione.Classi
             float[] widths = new float[] { table_width / 7f, table_width / 7f *6f};
             pTable.SetWidths(widths);
             // WriteSelectedRows needs a total width to place the table at an absolute position.
-            pTable.TotalWidth = (float)table_width;
+            pTable.TotalWidth = table_width;
             pTable.SpacingAfter = 5;
             pTable.HorizontalAlignment = Element.ALIGN_LEFT;
 
 
-            String sourceFolder = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             Image pLogo = Image.GetInstance(Globals.GetResourceImageByte("Logo", ImageFormat.Bmp));
             pLogo.ScalePercent(5F);
             PdfPCell cl = new PdfPCell(pLogo);
@@ -143,7 +142,7 @@ namespace S040Configurazione.Classi
 		    try
 		    {
 		        PdfContentByte cb = writer.DirectContent;
-                float pos = (float)(doc.Bottom - 60);
+                float pos = doc.Bottom - 60;
 		        cb.SaveState();
 
 		        // The trailing space separates the text from the total drawn by the template.
