@@ -26,8 +26,7 @@ namespace S040Configurazione.Classi
             using (Stream stream = client.OpenRead(file_download))
             using (StreamReader reader = new StreamReader(stream))
             {
-                string content = reader.ReadToEnd();
-                return content;
+                return reader.ReadToEnd();
             }
         }
 
