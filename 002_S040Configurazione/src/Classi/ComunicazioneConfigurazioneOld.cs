@@ -57,14 +57,14 @@ namespace S040Configurazione.Classi
         /// </summary>
         private string MessaggioSchede(Configurazione conf)
         {
-            var ordSchede = from DictionaryEntry Item in schede
-                            orderby Item.Value
-                            select Item;
+            var ordSchede = from DictionaryEntry voce in schede
+                            orderby voce.Value
+                            select voce;
 
             var schedeStr = "(" + conf.NomeScheda + "DPK" + conf.NomeCentrale;
-            foreach (var Item in ordSchede)
+            foreach (var voce in ordSchede)
             {
-                schedeStr += Item.Key;
+                schedeStr += voce.Key;
             }
             for (int i = schede.Count; i < (conf.ModSetteSchede ? 7 : 26); i++)
             {
@@ -250,8 +250,7 @@ namespace S040Configurazione.Classi
         /// </summary>
         public bool SchedaCorretta(Configurazione conf, string messaggio)
         {
-            string sched = messaggio.Substring(1, 3);
-            return (conf.NomeScheda == sched);
+            return (conf.NomeScheda == messaggio.Substring(1, 3));
         }
 
         /// <summary>
@@ -267,17 +266,16 @@ namespace S040Configurazione.Classi
                 // entries.
                 schede.Clear();
                 if (!SchedaCorretta(conf, messaggio)) return false;
-                string msg = messaggio.Substring(4, 3);
-                if (msg != "DVK") return false;
+                if (messaggio.Substring(4, 3) != "DVK") return false;
 
-                string bordo;
+                string nomeScheda;
                 int index = 1;
                 // Example: seven entries need a length of 32, that is 10 + 7 * 3 + 1. A body that
                 // is not a multiple of three long makes Substring throw into the catch.
                 for (int x = 10; x < messaggio.Length - 1; x += 3)
                 {
-                    bordo = messaggio.Substring(x, 3);
-                    schede.Add(index, bordo);
+                    nomeScheda = messaggio.Substring(x, 3);
+                    schede.Add(index, nomeScheda);
                     index++;
                 }
 
@@ -303,8 +301,7 @@ namespace S040Configurazione.Classi
             try
             {
                 if (!SchedaCorretta(conf, messaggio)) return false;
-                string msg = messaggio.Substring(4, 3);
-                if (msg != "DVF") return false;
+                if (messaggio.Substring(4, 3) != "DVF") return false;
                 // Example: index 2 expects formula 10, index 5 expects 13.
                 int nrFormula = (messaggioDaInviare - 2) + 10;
                 string numeroFormula = messaggio.Substring(7, 2);
