@@ -104,11 +104,11 @@ namespace S040Configurazione.Forms
         private void tbcMain_TabItemClosed(object sender, TabItemEventArgs e)
         {
             // Drops the key so a tab with the same UniqueTabName can be opened again.
-            _mdiChildren.Remove(((ITabbedMDI)((TabItem)e.TabItem).Content).UniqueTabName);
+            _mdiChildren.Remove(((ITabbedMDI)e.TabItem.Content).UniqueTabName);
 
             // The tab named "tbConfigurazione" carries the commands tied to the open plant.
             // Closing it disables them and clears mdiCentrale.
-            if (((ITabbedMDI)((TabItem)e.TabItem).Content).UniqueTabName == "tbConfigurazione")
+            if (((ITabbedMDI)e.TabItem.Content).UniqueTabName == "tbConfigurazione")
             {
                 AbilitaElementi(false);
                 mdiCentrale = null;
@@ -338,8 +338,7 @@ namespace S040Configurazione.Forms
                 // the cast below.
                 if (Classi.Globals.Impianto.ModBilancie)
                 {
-                    ucBilancie i = new ucBilancie();
-                    AddTab(i);
+                    AddTab(new ucBilancie());
                 }
 
                 ucCentrale f = new ucCentrale();
@@ -594,7 +593,7 @@ namespace S040Configurazione.Forms
         /// <param name="e"></param>
         private void tbcMain_TabItemClosing(object sender, TabItemCancelEventArgs e)
         {
-            if (!((ITabbedMDI)((TabItem)e.TabItem).Content).CanClose(false))
+            if (!((ITabbedMDI)e.TabItem.Content).CanClose(false))
             {
                 e.Cancel = true;
             }
@@ -957,8 +956,7 @@ namespace S040Configurazione.Forms
         /// <param name="nomeScheda">Nome della scheda S441</param>
         public void ApriLineaS441(string numLinea, string nomeScheda)
         {
-            SchedaS441 s = new SchedaS441();
-            s = (SchedaS441)Classi.Globals.Impianto.GetModuleFromName(nomeScheda);
+            SchedaS441 s = (SchedaS441)Classi.Globals.Impianto.GetModuleFromName(nomeScheda);
 
             //tabItem principale S441
             LineaS441 l = s.GetLine(numLinea);
@@ -992,8 +990,7 @@ namespace S040Configurazione.Forms
         /// <param name="nomeScheda">Nome della scheda S442</param>
         public void ApriLineaS442(string numLinea, string nomeScheda)
         {  
-            SchedaS442 s = new SchedaS442();
-            s = (SchedaS442)Classi.Globals.Impianto.GetModuleFromName(nomeScheda);
+            SchedaS442 s = (SchedaS442)Classi.Globals.Impianto.GetModuleFromName(nomeScheda);
 
             //tabItem principale S442
             LineaS442 l = s.GetLine(numLinea);
@@ -1354,8 +1351,7 @@ namespace S040Configurazione.Forms
                 {
                     if (Classi.Globals.Impianto.ModBilancie)
                     {
-                        ucBilancie i = new ucBilancie();
-                        AddTab(i);
+                        AddTab(new ucBilancie());
                     }
 
                     ucCentrale f = new ucCentrale();
@@ -1537,7 +1533,7 @@ namespace S040Configurazione.Forms
                 {
                     SchedaS442 ss = ((SchedaS442)scheda);
                     lineaS442 = ss.GetLine(sName[0].Substring(1, sName[0].Length - 1));
-                    scheda = (SchedaS442)ss;
+                    scheda = ss;
                     if (lineaS442.Abilitata)
                     {
                         ((MenuItem)menuAlbero.ContextMenu.Items[0]).Header = FindResource("DisabilitaLinea").ToString();
@@ -1553,7 +1549,7 @@ namespace S040Configurazione.Forms
                 {
                     SchedaS441 ss = ((SchedaS441)scheda);
                     lineaS441 = ss.GetLine(sName[0].Substring(1, sName[0].Length - 1));
-                    scheda = (SchedaS441)ss;
+                    scheda = ss;
                     if (lineaS441.Abilitata)
                     {
                         ((MenuItem)menuAlbero.ContextMenu.Items[0]).Header = FindResource("DisabilitaLinea").ToString();
@@ -1673,11 +1669,6 @@ namespace S040Configurazione.Forms
             }
 
             catch {}
-            
-            string fullPath = System.Reflection.Assembly.GetAssembly(this.GetType()).Location;
-
-            System.Reflection.AssemblyName assemblyName = System.Reflection.AssemblyName.GetAssemblyName(fullPath);
-
             
             if (server!=GetVersion && server!=string.Empty)
             {
