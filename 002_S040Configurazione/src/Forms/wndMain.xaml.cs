@@ -1056,7 +1056,7 @@ namespace S040Configurazione.Forms
             {
                 int nLinee = 0;
                 string nomLinea = "";
-                string nomScheda = "";
+                string tipoScheda = "";
 
                 menuAlbero.Items.Clear();
 
@@ -1065,7 +1065,7 @@ namespace S040Configurazione.Forms
                     return;
                 }
 
-                TreeViewItem t0 = Classi.Globals.CreateTreeViewItem(
+                TreeViewItem nodoCentrale = Classi.Globals.CreateTreeViewItem(
                     Classi.Globals.Impianto.NomeCentrale + " - " + Classi.Globals.Impianto.Descrizione, 
                     "centrale",
                     "C_" + Classi.Globals.Impianto.NomeCentrale,
@@ -1075,12 +1075,12 @@ namespace S040Configurazione.Forms
                 // board] for a board match and [root, board, line] for a line match. The root is
                 // always added, so the Count check below is always true and an empty or unknown
                 // nomeNodo selects the root.
-                List<TreeViewItem> t4 = new List<TreeViewItem>();
+                List<TreeViewItem> catenaNodi = new List<TreeViewItem>();
 
-                t4.Add(t0);
-                t0.ExpandSubtree();
+                catenaNodi.Add(nodoCentrale);
+                nodoCentrale.ExpandSubtree();
 
-                string immTabInternal = "";
+                string nomeIcona = "";
                 string ext="";
 
                 foreach (Scheda s in Classi.Globals.Impianto.Schede)
@@ -1092,33 +1092,33 @@ namespace S040Configurazione.Forms
                     {
                         case TipoScheda.NA:
                             {
-                                immTabInternal = "TipoNA";
+                                nomeIcona = "TipoNA";
                              
                                 break;
                             }
                         case TipoScheda.S441:
                             {
-                                immTabInternal = "TipoS441";
+                                nomeIcona = "TipoS441";
                                 nLinee = ((SchedaS441)s).Linee.Count;
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "441";
-                                nomScheda = ext;
+                                tipoScheda = ext;
                                 break;
                             }
                         case TipoScheda.S442:
                             {
-                                immTabInternal = "TipoS442";
+                                nomeIcona = "TipoS442";
                                 nLinee = ((SchedaS442)s).Linee.Count;
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "442";
-                                nomScheda = ext;
+                                tipoScheda = ext;
                                 break;
                             }
                          case TipoScheda.S443:
                             {
-                                immTabInternal = "TipoS443";
+                                nomeIcona = "TipoS443";
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "443";
@@ -1126,7 +1126,7 @@ namespace S040Configurazione.Forms
                             }
                         case TipoScheda.S444:
                             {
-                                immTabInternal = "TipoS444";
+                                nomeIcona = "TipoS444";
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "444";
@@ -1134,7 +1134,7 @@ namespace S040Configurazione.Forms
                             }
                         case TipoScheda.S448:
                             {
-                                immTabInternal = "TipoS448";
+                                nomeIcona = "TipoS448";
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "448";
@@ -1142,7 +1142,7 @@ namespace S040Configurazione.Forms
                             }
                         case TipoScheda.S500:
                             {
-                                immTabInternal = "TipoS500";
+                                nomeIcona = "TipoS500";
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "500";
@@ -1150,7 +1150,7 @@ namespace S040Configurazione.Forms
                             }
                         case TipoScheda.S453:
                             {
-                                immTabInternal = "TipoS453";
+                                nomeIcona = "TipoS453";
 
                                 //definiamo le variabili sotto per la generazione delle schede e l'aggiunta nell'albero
                                 ext = "453";
@@ -1159,106 +1159,106 @@ namespace S040Configurazione.Forms
                     }
 
                     //Imposto le caratteristiche del nodo
-                    TreeViewItem t2 = Classi.Globals.CreateTreeViewItem(
+                    TreeViewItem nodoScheda = Classi.Globals.CreateTreeViewItem(
                         s.NomeScheda + nomLinea, 
-                        immTabInternal,
+                        nomeIcona,
                          "S_" + s.NomeScheda,
                          64,
                          ext);
 
 
                     //Navigo a ritroso nell'albero da riselezionare
-                    t2.Margin = new Thickness(0, 2, 0, 2);
-                    if (t2.Name == nomeNodo)
+                    nodoScheda.Margin = new Thickness(0, 2, 0, 2);
+                    if (nodoScheda.Name == nomeNodo)
                     {
-                        t4.Add(t2);
+                        catenaNodi.Add(nodoScheda);
                     }
                    
                     //imposto le linee
-                    if (nLinee > 0 && nomScheda == ("442"))
+                    if (nLinee > 0 && tipoScheda == ("442"))
                     {
                         foreach (LineaS442 ss in ((SchedaS442)s).Linee)
                         {
-                            TreeViewItem t3;
+                            TreeViewItem nodoLinea;
                             if (ss.Abilitata)
                             {
-                               t3=Classi.Globals.CreateTreeViewItem(
+                               nodoLinea=Classi.Globals.CreateTreeViewItem(
                                     FindResource("Linea") + " " + ss.NumLinea,
                                     "Linea",
-                                    "L" + ss.NumLinea + "_" + nomScheda + "_" + s.NomeScheda,
+                                    "L" + ss.NumLinea + "_" + tipoScheda + "_" + s.NomeScheda,
                                     16,
                                     "");
                             }
                             else
                             {
-                                t3 = Classi.Globals.CreateTreeViewItem(
+                                nodoLinea = Classi.Globals.CreateTreeViewItem(
                                     FindResource("Linea") + " " + ss.NumLinea,
                                     "LineaDisabilitata",
-                                    "L" + ss.NumLinea + "_" + nomScheda + "_" + s.NomeScheda,
+                                    "L" + ss.NumLinea + "_" + tipoScheda + "_" + s.NomeScheda,
                                     16,
                                     "");
                             }
 
-                            t3.Margin = new Thickness(0, 1, 0, 1);
-                            t2.Items.Add(t3);
+                            nodoLinea.Margin = new Thickness(0, 1, 0, 1);
+                            nodoScheda.Items.Add(nodoLinea);
 
                             //Navigo a ritroso nell'albero da riselezionare
-                            if (t3.Name == nomeNodo)
+                            if (nodoLinea.Name == nomeNodo)
                             {
-                                t4.Add(t2);
-                                t4.Add(t3);
+                                catenaNodi.Add(nodoScheda);
+                                catenaNodi.Add(nodoLinea);
                             }
                         }
                     }
 
                     //imposto le linee
-                    if (nLinee > 0 && nomScheda == "441")
+                    if (nLinee > 0 && tipoScheda == "441")
                     {
                         foreach (LineaS441 ss in ((SchedaS441)s).Linee)
                         {
-                            TreeViewItem t3;
+                            TreeViewItem nodoLinea;
                             if (ss.Abilitata)
                             {
-                                t3=Classi.Globals.CreateTreeViewItem(
+                                nodoLinea=Classi.Globals.CreateTreeViewItem(
                                      FindResource("Linea") + " " + ss.NumLinea,
                                      "Linea",
-                                     "L" + ss.NumLinea + "_" + nomScheda + "_" + s.NomeScheda,
+                                     "L" + ss.NumLinea + "_" + tipoScheda + "_" + s.NomeScheda,
                                      16,
                                      "");
                             }
                             else
                             {
-                                t3 = Classi.Globals.CreateTreeViewItem(
+                                nodoLinea = Classi.Globals.CreateTreeViewItem(
                                       FindResource("Linea") + " " + ss.NumLinea,
                                       "LineaDisabilitata",
-                                      "L" + ss.NumLinea + "_" + nomScheda + "_" + s.NomeScheda,
+                                      "L" + ss.NumLinea + "_" + tipoScheda + "_" + s.NomeScheda,
                                       16,
                                       "");
                             }
 
-                            t3.Margin = new Thickness(0, 1, 0, 1);
+                            nodoLinea.Margin = new Thickness(0, 1, 0, 1);
 
-                            t2.Items.Add(t3);
+                            nodoScheda.Items.Add(nodoLinea);
 
                             //Navigo a ritroso nell'albero da riselezionare
-                            if (t3.Name == nomeNodo)
+                            if (nodoLinea.Name == nomeNodo)
                             {
-                                t4.Add(t2);
-                                t4.Add(t3);
+                                catenaNodi.Add(nodoScheda);
+                                catenaNodi.Add(nodoLinea);
                             }
                         }
                     }
 
-                    t0.Items.Add(t2);
+                    nodoCentrale.Items.Add(nodoScheda);
 
                     
                 }
 
-                menuAlbero.Items.Add(t0);
+                menuAlbero.Items.Add(nodoCentrale);
 
-                if (t4.Count > 0)
+                if (catenaNodi.Count > 0)
                 {
-                    menuAlbero.SetSelectedItem(t4);
+                    menuAlbero.SetSelectedItem(catenaNodi);
                 }
 
                 // Kept so ChiudiTab can put the tree selection back on this node when an open tab
@@ -1288,9 +1288,9 @@ namespace S040Configurazione.Forms
                 if (!((ITabbedMDI)tbi.Content).CanClose(confermato))
                 {
                     tbi.Focus();
-                    List<TreeViewItem> lstn = new List<TreeViewItem>();
-                    Classi.Globals.GetNodesChain(nodoAlbero, ref lstn);
-                    menuAlbero.SetSelectedItem(lstn);
+                    List<TreeViewItem> catenaNodi = new List<TreeViewItem>();
+                    Classi.Globals.GetNodesChain(nodoAlbero, ref catenaNodi);
+                    menuAlbero.SetSelectedItem(catenaNodi);
                     return false;
                 }
             }
@@ -1317,21 +1317,21 @@ namespace S040Configurazione.Forms
             }
 
 
-            TreeViewItem noTreeView = (TreeViewItem)menuAlbero.SelectedItem;
-            if (noTreeView == null)
+            TreeViewItem nodoSelezionato = (TreeViewItem)menuAlbero.SelectedItem;
+            if (nodoSelezionato == null)
             {
                 return;
             }
 
             // A board click while a communication tab is open passes the board to that tab first.
             // That tab can still refuse to close in ChiudiTab below.
-            if(noTreeView.Name.Substring(0,2)=="S_")
+            if(nodoSelezionato.Name.Substring(0,2)=="S_")
             {
                 foreach (TabItem tbi in tbcMain.Items)
                 {
                     if (((ITabbedMDI)tbi.Content).UniqueTabName == "tbComunicazione")
                     {
-                        Scheda s = Classi.Globals.Impianto.GetModuleFromName(noTreeView.Name.Substring(2, noTreeView.Name.Length - 2));
+                        Scheda s = Classi.Globals.Impianto.GetModuleFromName(nodoSelezionato.Name.Substring(2, nodoSelezionato.Name.Length - 2));
                         ((ucComunicazioneCentrale)tbi.Content).ShowCommand(s);
                         break;
                     }
@@ -1347,7 +1347,7 @@ namespace S040Configurazione.Forms
                 //Salviamo il riferimento al nodo selezionato attuale dell'albero
                 this.nodoAlbero = (TreeViewItem)menuAlbero.SelectedItem;
 
-                if (noTreeView.Name.Substring(0, 2) == "C_")
+                if (nodoSelezionato.Name.Substring(0, 2) == "C_")
                 {
                     if (Classi.Globals.Impianto.ModBilancie)
                     {
@@ -1361,9 +1361,9 @@ namespace S040Configurazione.Forms
                     f.parent = this;
                     mdiCentrale = f;
                 }
-                else if (noTreeView.Name.Substring(0, 2) == "S_")
+                else if (nodoSelezionato.Name.Substring(0, 2) == "S_")
                 {
-                    Scheda s = Classi.Globals.Impianto.GetModuleFromName(noTreeView.Name.Substring(2, noTreeView.Name.Length - 2));
+                    Scheda s = Classi.Globals.Impianto.GetModuleFromName(nodoSelezionato.Name.Substring(2, nodoSelezionato.Name.Length - 2));
 
                     // ucScheda is added first and the type-specific tab after it. SelectedIndex 0
                     // at the end shows ucScheda. S441 and S442 get no extra tab here; their lines
@@ -1383,60 +1383,60 @@ namespace S040Configurazione.Forms
                         case TipoScheda.S443:
                             SchedaS443 s443 = (SchedaS443)s;
 
-                            ucS443 m5 = new ucS443(s443.NomeScheda);
-                            m5.schedaS443 = s443;
-                            m5.apriScheda();
-                            AddTab(m5);
+                            ucS443 m443 = new ucS443(s443.NomeScheda);
+                            m443.schedaS443 = s443;
+                            m443.apriScheda();
+                            AddTab(m443);
 
-                            m5 = (ucS443)((TabItem)tbcMain.SelectedItem).Content;
+                            m443 = (ucS443)((TabItem)tbcMain.SelectedItem).Content;
                             AbilitaElementi(true);
                             break;
 
                         case TipoScheda.S444:
                             SchedaS444 s444 = (SchedaS444)s;
 
-                            ucS444 m24 = new ucS444();
-                            m24.scheda = s444;
-                            m24.apriScheda();
-                            AddTab(m24);
+                            ucS444 m444 = new ucS444();
+                            m444.scheda = s444;
+                            m444.apriScheda();
+                            AddTab(m444);
 
-                            m24 = (ucS444)((TabItem)tbcMain.SelectedItem).Content;
+                            m444 = (ucS444)((TabItem)tbcMain.SelectedItem).Content;
                             AbilitaElementi(true);
                             break;
 
                         case TipoScheda.S448:
                             SchedaS448 s448 = (SchedaS448)s;
 
-                            ucS448 m27 = new ucS448();
-                            m27.scheda = s448;
-                            m27.apriScheda();
-                            AddTab(m27);
+                            ucS448 m448 = new ucS448();
+                            m448.scheda = s448;
+                            m448.apriScheda();
+                            AddTab(m448);
 
-                            m27 = (ucS448)((TabItem)tbcMain.SelectedItem).Content;
+                            m448 = (ucS448)((TabItem)tbcMain.SelectedItem).Content;
                             AbilitaElementi(true);
                             break;
 
                         case TipoScheda.S500:
                             SchedaS500 s500 = (SchedaS500)s;
 
-                            ucS500 m31 = new ucS500();
-                            m31.scheda = s500;
-                            m31.apriScheda();
-                            AddTab(m31);
+                            ucS500 m500 = new ucS500();
+                            m500.scheda = s500;
+                            m500.apriScheda();
+                            AddTab(m500);
 
-                            m31 = (ucS500)((TabItem)tbcMain.SelectedItem).Content;
+                            m500 = (ucS500)((TabItem)tbcMain.SelectedItem).Content;
                             AbilitaElementi(true);
                             break;
 
                         case TipoScheda.S453:
                             SchedaS453 s453 = (SchedaS453)s;
 
-                            ucS453 m34 = new ucS453(s453.NomeScheda);
-                            m34.schedaS453 = s453;
-                            m34.apriScheda();
-                            AddTab(m34);
+                            ucS453 m453 = new ucS453(s453.NomeScheda);
+                            m453.schedaS453 = s453;
+                            m453.apriScheda();
+                            AddTab(m453);
 
-                            m34 = (ucS453)((TabItem)tbcMain.SelectedItem).Content;
+                            m453 = (ucS453)((TabItem)tbcMain.SelectedItem).Content;
                             AbilitaElementi(true);
                             break;
 
@@ -1456,7 +1456,7 @@ namespace S040Configurazione.Forms
                 {
                     // Line node, e.g. "L3_442_B1" splits into "L3", "442" and "B1". Substring(1)
                     // of the first part gives line "3".
-                    string[] sName = noTreeView.Name.Split('_');
+                    string[] sName = nodoSelezionato.Name.Split('_');
                     if (sName[1] == "442")
                     {
                         ApriLineaS442(sName[0].Substring(1, sName[0].Length - 1), sName[2]);
