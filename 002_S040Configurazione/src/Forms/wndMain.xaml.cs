@@ -117,7 +117,7 @@ namespace S040Configurazione.Forms
         }
 
         /// <summary>
-        /// Dimensiona il contenuto della tab all'interno dell contenitore 
+        /// Dimensiona il contenuto della tab all'interno del contenitore 
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
@@ -136,7 +136,7 @@ namespace S040Configurazione.Forms
         }
         #endregion
 
-        #region Manu' Strumenti
+        #region Menu' Strumenti
 
         /// <summary>
         /// Crea una nuova centrale
@@ -366,7 +366,7 @@ namespace S040Configurazione.Forms
         }
         #endregion
 
-        #region Foms open/save
+        #region Forms open/save
 
         /// <summary>
         /// Nuova centrale
@@ -1471,7 +1471,7 @@ namespace S040Configurazione.Forms
             }
         }
       /// <summary>
-      /// Evento scatenato da sleezione del tab
+      /// Evento scatenato da selezione del tab
       /// </summary>
       /// <param name="sender"></param>
       /// <param name="e"></param>
