@@ -184,7 +184,7 @@ namespace S040Configurazione.UserControls
         {
             if (Thread.CurrentThread != Dispatcher.Thread)
             {
-                ImpostaPulsantiCCallback d = ImpostaPulsanti;
+                ImpostaPulsantiCallback d = ImpostaPulsanti;
                 Dispatcher.Invoke(d, new object[] {messaggio});
             }
             else
@@ -593,10 +593,10 @@ namespace S040Configurazione.UserControls
             {
                 var sp = (SerialPort) sender;
                 var buffer = new byte[512];
-                string Tstring = string.Empty;
-                int Tbyte = sp.Read(buffer, 0, sp.BytesToRead);
+                string datiRicevuti = string.Empty;
+                int byteLetti = sp.Read(buffer, 0, sp.BytesToRead);
 
-                if (Tbyte <= 0)
+                if (byteLetti <= 0)
                 {
                     return;
                 }
@@ -608,16 +608,16 @@ namespace S040Configurazione.UserControls
                     {
                         break;
                     }
-                    Tstring = Tstring + (char) b;
+                    datiRicevuti = datiRicevuti + (char) b;
                 }
-                App.log.WriteLog("Dati ricevuti: " + Tstring);
+                App.log.WriteLog("Dati ricevuti: " + datiRicevuti);
 
                 if (!bInComunicazione)
                 {
                     serPort.Close();
                     return;
                 }
-                comandoRic += Tstring;
+                comandoRic += datiRicevuti;
 
                 // A frame ending in ")" is complete once 2 more characters follow it. For example,
                 // with ")" at index 10 the length must be at least 13. Without ")", a frame
@@ -1018,9 +1018,9 @@ namespace S040Configurazione.UserControls
             }
         }
 
-        #region Nested type: ImpostaPulsantiCCallback
+        #region Nested type: ImpostaPulsantiCallback
 
-        public delegate void ImpostaPulsantiCCallback(string messaggio);
+        public delegate void ImpostaPulsantiCallback(string messaggio);
 
         #endregion
 
