@@ -34,12 +34,12 @@ namespace S040Configurazione.UserControls
             {
 
                 //Aggiungo le bilance mancanti
-                if (Globals.Impianto.Bilancie.Count < 32)
+                if (Globals.Impianto.Bilancie.Count < Globals.MaxBilanceModbus)
                 {
                     // Numbering continues from the current count so existing scales keep their
                     // numbers. With 30 present, this adds scales 31 and 32. With 32 or more
                     // present, nothing is added.
-                    for(int i = Globals.Impianto.Bilancie.Count + 1; i <= 32; i++)
+                    for(int i = Globals.Impianto.Bilancie.Count + 1; i <= Globals.MaxBilanceModbus; i++)
                         Globals.Impianto.Bilancie.Add(new Bilancia(i));
                 }
                 
@@ -75,7 +75,7 @@ namespace S040Configurazione.UserControls
             {
                 // Tare and net weight must stay within 0 to 300, both ends included. The first
                 // scale outside that range stops the check.
-                if (b.PesoNetto > ((decimal)300) || b.PesoTara > ((decimal)300) || b.PesoNetto < ((decimal)0) || b.PesoTara < ((decimal)0))
+                if (b.PesoNetto > 300 || b.PesoTara > 300 || b.PesoNetto < 0 || b.PesoTara < 0)
                 {
                     MessageBox.Show(this.FindResource("MsgErroreBilancie").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Hand);
                     return false;
