@@ -66,9 +66,9 @@ namespace S040Configurazione.UserControls
                     tModulo = (TipoModulo)comboBox.SelectedIndex;
                     DataGridCell cella = Globals.GetCell(dgrModuli, e.Row, 2);
                     ((Modulo)e.Row.Item).TModulo = tModulo;
-                    // Types below 4 take no formula, so any formula shown is cleared.
+                    // Types below Uscita take no formula, so any formula shown is cleared.
                     // BeginningEdit also blocks editing that cell.
-                    if ((int)tModulo < 4)
+                    if (tModulo < TipoModulo.Uscita)
                         cella.Content = "";
                 }
             }
@@ -78,7 +78,7 @@ namespace S040Configurazione.UserControls
         {
             if (e.Column.DisplayIndex == 2)
             {
-                if ((int)(((Modulo)e.Row.Item).TModulo) < 4)
+                if (((Modulo)e.Row.Item).TModulo < TipoModulo.Uscita)
                     e.Cancel = true;
             }
         }
