@@ -378,8 +378,7 @@ namespace S040Configurazione.UserControls
         {
             if (unsaved)
             {
-                MessageBoxResult sNo = MessageBox.Show(this.FindResource("ucZona.avvSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-                switch (sNo)
+                switch (MessageBox.Show(this.FindResource("ucZona.avvSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
                 {
                     // Cancel keeps the page open.
                     case MessageBoxResult.Cancel:
