@@ -112,20 +112,20 @@ namespace S040Configurazione.UserControls
     {
       try
       {
-        Dispositivo dForAdd;
+        Dispositivo dispositivo;
         this.zona.Dispositivi.Clear();
         foreach (ListBoxItem item in this.lbDispositiviZona.Items)
         {
-          dForAdd = linea.GetDispositivoFromNum((int)item.Tag);
-          dForAdd.NumZona = zona.NumZonaDispositivo;
-          this.zona.Dispositivi.Add(dForAdd.NumDispositivo);
+          dispositivo = linea.GetDispositivoFromNum((int)item.Tag);
+          dispositivo.NumZona = zona.NumZonaDispositivo;
+          this.zona.Dispositivi.Add(dispositivo.NumDispositivo);
         }
         // Anything in the available list is freed, zone 0, including devices that were in this
         // zone when it opened.
         foreach (ListBoxItem item in this.lbDispositiviNoZona.Items)
         {
-          dForAdd = linea.GetDispositivoFromNum((int)item.Tag);
-          dForAdd.NumZona = 0;
+          dispositivo = linea.GetDispositivoFromNum((int)item.Tag);
+          dispositivo.NumZona = 0;
         }
         unsaved = false;
         // After a save the baseline becomes the saved line, so a later Chiudi restores the saved
@@ -146,8 +146,8 @@ namespace S040Configurazione.UserControls
     /// </summary>
     private int GetIndexListBox(ListBox lb, int obj)
     {
-      ListBoxItem tmpi;
-      ListBoxItem tmpi2;
+      ListBoxItem item1;
+      ListBoxItem item2;
       try
       {
         for (int i = 0; i < lb.Items.Count; i++)
@@ -155,8 +155,8 @@ namespace S040Configurazione.UserControls
           // With one item, the value goes before it (0) or after it (1).
           if (lb.Items.Count == 1)
           {
-            tmpi = (ListBoxItem)lb.Items[i];
-            if (obj > (int)tmpi.Tag)
+            item1 = (ListBoxItem)lb.Items[i];
+            if (obj > (int)item1.Tag)
               return 1;
             return 0;
           }
@@ -164,11 +164,11 @@ namespace S040Configurazione.UserControls
             return lb.Items.Count;
           else
           {
-            tmpi = (ListBoxItem)lb.Items[i];
-            tmpi2 = (ListBoxItem)lb.Items[i + 1];
-            if (obj > (int)tmpi.Tag && obj < (int)tmpi2.Tag)
+            item1 = (ListBoxItem)lb.Items[i];
+            item2 = (ListBoxItem)lb.Items[i + 1];
+            if (obj > (int)item1.Tag && obj < (int)item2.Tag)
               return i + 1;
-            else if (obj < (int)tmpi.Tag && obj < (int)tmpi2.Tag)
+            else if (obj < (int)item1.Tag && obj < (int)item2.Tag)
               return i;
           }
         }
@@ -301,9 +301,7 @@ namespace S040Configurazione.UserControls
     {
       if (unsaved)
       {
-        MessageBoxResult res = MessageBox.Show(FindResource("ucZonaDispositivo.avvSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-        
-        switch (res)
+        switch (MessageBox.Show(FindResource("ucZonaDispositivo.avvSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
         {
           case MessageBoxResult.Cancel:
             return false;
