@@ -91,17 +91,17 @@ namespace S040Configurazione.UserControls
                 // The timestamp pattern has no colons, so the name is valid on Windows. The
                 // default name looks like "Zone-dd-MM-yyyy-HHmmss.pdf" with the title in front.
                 Globals.Stampa(ref sfdSave, Title + "-" + DateTime.Now.ToString("dd-MM-yyyy-HHmmss") + ".pdf");
-                Process pds = new Process();
+                Process proc = new Process();
                 if (sfdSave.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     try
                     {
                         if (StampaZone(sfdSave.FileName))
                         {
-                            pds.EnableRaisingEvents = false;
-                            pds.StartInfo.FileName = sfdSave.FileName;
+                            proc.EnableRaisingEvents = false;
+                            proc.StartInfo.FileName = sfdSave.FileName;
                             // The PDF is opened only after StampaZone reports success.
-                            pds.Start();
+                            proc.Start();
                         }
                         else
                         {
@@ -195,20 +195,20 @@ namespace S040Configurazione.UserControls
                 if (dgrZone.SelectedIndex >= 0)
                 {
                     Zona zActual = (Zona)dgrZone.SelectedItem;
-                    Forms.wndZona ucle = new S040Configurazione.Forms.wndZona();
-                    ucle.Title = this.FindResource("ucZone.ModificaZona") + zActual.NumZona.ToString() + " - " + this.FindResource("Linea") + linea.NumLinea + " - " + this.FindResource("Unita") + " " + scheda.NomeScheda;
-                    ucle.ucZona.zona = zActual;
+                    Forms.wndZona wZona = new S040Configurazione.Forms.wndZona();
+                    wZona.Title = this.FindResource("ucZone.ModificaZona") + zActual.NumZona.ToString() + " - " + this.FindResource("Linea") + linea.NumLinea + " - " + this.FindResource("Unita") + " " + scheda.NomeScheda;
+                    wZona.ucZona.zona = zActual;
 
-                    ucle.ucZona.linea = linea;
-                    ucle.ucZona.scheda = scheda;
-                    ucle.ucZona.zona = (Zona)dgrZone.SelectedItem;
+                    wZona.ucZona.linea = linea;
+                    wZona.ucZona.scheda = scheda;
+                    wZona.ucZona.zona = (Zona)dgrZone.SelectedItem;
 
-                    ucle.ucZona.apriZona();
+                    wZona.ucZona.apriZona();
 
-                    ucle.ShowDialog();
+                    wZona.ShowDialog();
 
                     // Aggiorno linea con quella dentro la maschera d'editing
-                    linea = ucle.ucZona.linea;
+                    linea = wZona.ucZona.linea;
 
                     // Aggiorno la griglia
                     dgrZone.ItemsSource = null;
@@ -256,7 +256,7 @@ namespace S040Configurazione.UserControls
                         }
 
                         // Abilito la zona se il tipo è diverso dal primo tipo e da non utilizzata, altrimenti la disabilito
-                        ((Zona)e.Row.Item).Abilitata = zModified.Abilitata = ((int)((Zona)e.Row.Item).TZona != 0 && ((Zona)e.Row.Item).TZona != TipoZona.NonUtilizzata) ? true : false;
+                        ((Zona)e.Row.Item).Abilitata = zModified.Abilitata = (((Zona)e.Row.Item).TZona != TipoZona.NA && ((Zona)e.Row.Item).TZona != TipoZona.NonUtilizzata) ? true : false;
                     }
                 }
                 // Any edit end marks the tab unsaved, including a cancelled edit and edits to
@@ -315,8 +315,8 @@ namespace S040Configurazione.UserControls
                     linea = " - " + this.FindResource("Ucc.Linea2");
                 }
                 string intestazione = this.FindResource("Zone") + " " + this.FindResource("Scheda") + " " + this.scheda.NomeScheda + linea;
-                doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
-                pdfPage pgEvent = new pdfPage(intestazione, (UserControl)this, true);
+                doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
+                pdfPage pgEvent = new pdfPage(intestazione, this, true);
                 // FileMode.Create overwrites an existing file with the same name.
                 fs = new FileStream(path, FileMode.Create);
                 PdfWriter writer = PdfWriter.GetInstance(doc, fs);
@@ -340,8 +340,8 @@ namespace S040Configurazione.UserControls
                     tabellaElenco.Padding = 1;
                     tabellaElenco.BorderColor = iTextSharp.text.BaseColor.Black;
                     tabellaElenco.SetWidths(widths);
-                    tabellaElenco.DefaultHorizontalAlignment = (int)Element.ALIGN_LEFT;
-                    tabellaElenco.DefaultVerticalAlignment = (int)Element.ALIGN_MIDDLE;
+                    tabellaElenco.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
+                    tabellaElenco.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
 
                     iTextSharp.text.Cell cell = new iTextSharp.text.Cell(new Phrase("Num.", TitleFont));
                     tabellaElenco.AddCell(cell);
