@@ -63,7 +63,7 @@ namespace S040Configurazione.UserControls
 
         Globals.Stampa(ref dlg, FindResource("Zone") + "-" + DateTime.Now.ToString("dd-MM-yyyy-HHmmss") + ".pdf");
 
-        var startInfo = new System.Diagnostics.Process();
+        var proc = new System.Diagnostics.Process();
 
         if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
         {
@@ -73,9 +73,9 @@ namespace S040Configurazione.UserControls
             // error.
             if (StampaZone(dlg.FileName))
             {
-              startInfo.EnableRaisingEvents = false;
-              startInfo.StartInfo.FileName = dlg.FileName;
-              startInfo.Start();
+              proc.EnableRaisingEvents = false;
+              proc.StartInfo.FileName = dlg.FileName;
+              proc.Start();
             }
             else
             {
@@ -103,14 +103,10 @@ namespace S040Configurazione.UserControls
       }
       if (_unsaved)
       {
-        MessageBoxResult rImpianto;
-
-        rImpianto = MessageBox.Show(FindResource("MsgSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel,
-                                    MessageBoxImage.Question);
-
         // Cancel keeps the tab open and Yes saves. Any other answer closes the tab without writing
         // the file, but the edits stay in the in-memory objects.
-        switch (rImpianto)
+        switch (MessageBox.Show(FindResource("MsgSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel,
+                                MessageBoxImage.Question))
         {
           case MessageBoxResult.Cancel:
             {
@@ -232,13 +228,11 @@ namespace S040Configurazione.UserControls
               _aggiornaDs = true;
             }
 
-            Classi.TipoZona tz;
-
-            tz = zd.TZona = (Classi.TipoZona)Convert.ToInt32(combo.SelectedValue.ToString() != "" ? combo.SelectedValue : "0");
+            zd.TZona = (Classi.TipoZona)Convert.ToInt32(combo.SelectedValue.ToString() != "" ? combo.SelectedValue : "0");
           }
 
           // Se la zona è impostata a 'non utilizzata' viene disabilitata
-          zd.Abilitata = (int)zd.TZona != 0 && (zd.TZona != Classi.TipoZona.NonUtilizzata);
+          zd.Abilitata = zd.TZona != Classi.TipoZona.NA && (zd.TZona != Classi.TipoZona.NonUtilizzata);
         }
 
         // This sits outside the commit test, so a cancelled edit also marks the tab unsaved.
@@ -300,8 +294,8 @@ namespace S040Configurazione.UserControls
 
         doc.Open();
 
-        var fnt      = iTextSharp.text.FontFactory.GetFont("Helvetica", 8, 0);
-        var fntbold  = iTextSharp.text.FontFactory.GetFont("Helvetica", 8, 1);
+        var fnt      = iTextSharp.text.FontFactory.GetFont("Helvetica", 8, iTextSharp.text.Font.NORMAL);
+        var fntbold  = iTextSharp.text.FontFactory.GetFont("Helvetica", 8, iTextSharp.text.Font.BOLD);
 
         // When the line has no devices, the document is closed with no table.
         if (Linea.Dispositivi.Count > 0)
