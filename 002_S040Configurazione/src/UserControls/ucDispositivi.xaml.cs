@@ -688,106 +688,106 @@ namespace S040Configurazione.UserControls
                 if (linea.Dispositivi.Count > 0)
                 {
                     //larghezze delle colonne della tabella dei dispositivi
-                    int[] wsizesMisure = new int[] { 2, 3, 4, 11, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3 };
-                    iTextSharp.text.Table dttMisure = new iTextSharp.text.Table(14);
+                    int[] widths = new int[] { 2, 3, 4, 11, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3 };
+                    iTextSharp.text.Table tabella = new iTextSharp.text.Table(14);
 
                     //andiamo a fissare le caratteristiche della tabella dei dispositivi
-                    dttMisure.Width = 100;
-                    dttMisure.Spacing = 1f;
-                    dttMisure.Padding = 1f;
-                    dttMisure.BorderColor = iTextSharp.text.BaseColor.Black;
-                    dttMisure.SetWidths(wsizesMisure);
+                    tabella.Width = 100;
+                    tabella.Spacing = 1f;
+                    tabella.Padding = 1f;
+                    tabella.BorderColor = iTextSharp.text.BaseColor.Black;
+                    tabella.SetWidths(widths);
 
                     //allineamento di default delle celle = a sinistra
-                    dttMisure.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
+                    tabella.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
 
                     //allineamento verticale di default delle celle = centrato
-                    dttMisure.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
+                    tabella.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
 
-                    Cell dtcMac = new Cell(new Phrase("Num.", f2));
-                    dttMisure.AddCell(dtcMac);
+                    Cell cell = new Cell(new Phrase("Num.", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("Abilitato").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("Abilitato").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("Titolazione").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("Titolazione").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("ModelloDispositivo").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("ModelloDispositivo").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("NumZona").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("NumZona").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh1").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh1").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh2").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh2").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh3").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh3").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh4").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh4").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 1", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 1", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 2", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 2", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 3", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 3", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 4", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 4", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 5", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 5", f2));
+                    tabella.AddCell(cell);
 
                     foreach (Dispositivo d in linea.Dispositivi)
                     {
-                        dtcMac = new Cell(new Phrase(d.NumDispositivo.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.NumDispositivo.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.Abilitato ? "X" : " ", f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.Abilitato ? "X" : " ", f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.Titolazione, f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.Titolazione, f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(this.GetDispositivoTipo(d.TDispositivo), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(this.GetDispositivoTipo(d.TDispositivo), f));
+                        tabella.AddCell(cell);
 
                         // Zone 0 prints blank. Otherwise the zone's title is printed instead of
                         // its number.
-                        dtcMac = new Cell(new Phrase(d.NumZona == 0 ? " " : linea.GetZoneFromNum(d.NumZona).sTitolazione, f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.NumZona == 0 ? " " : linea.GetZoneFromNum(d.NumZona).sTitolazione, f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh1.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh1.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh2.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh2.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh3.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh3.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh4.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh4.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula1, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula1, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula2, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula2, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula3, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula3, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula4, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula4, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula5, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula5, f));
                     }
-                    doc.Add(dttMisure);
+                    doc.Add(tabella);
                 }
                 #endregion
                 doc.Close();
