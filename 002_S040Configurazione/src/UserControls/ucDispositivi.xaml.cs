@@ -452,26 +452,26 @@ namespace S040Configurazione.UserControls
                     // if it is absent, so each number appears at most once per zone.
                     if (e.Column.DisplayIndex == (int)Colonne.Zona)
                     {
-                        ComboBox comboBox0 = (ComboBox)e.EditingElement;
-                        if (comboBox0.SelectedValue != null)
+                        ComboBox comboBox = (ComboBox)e.EditingElement;
+                        if (comboBox.SelectedValue != null)
                         {
                             zonaOld = d.NumZona;
-                            ((Dispositivo)e.Row.Item).NumZona = d.NumZona = (Convert.ToInt32(comboBox0.SelectedValue.ToString() != "" ? comboBox0.SelectedValue : "0"));
-                            ZonaDispositivo zd = linea.GetZoneFromNum(zonaOld);
-                            ZonaDispositivo zd0 = linea.GetZoneFromNum(((Dispositivo)e.Row.Item).NumZona);
+                            ((Dispositivo)e.Row.Item).NumZona = d.NumZona = (Convert.ToInt32(comboBox.SelectedValue.ToString() != "" ? comboBox.SelectedValue : "0"));
+                            ZonaDispositivo zdOld = linea.GetZoneFromNum(zonaOld);
+                            ZonaDispositivo zdNew = linea.GetZoneFromNum(((Dispositivo)e.Row.Item).NumZona);
                             if (zonaOld != 0)
                             {
-                                if (zonaOld != Convert.ToInt32(comboBox0.SelectedValue.ToString() != "" ? comboBox0.SelectedValue : "0"))
+                                if (zonaOld != Convert.ToInt32(comboBox.SelectedValue.ToString() != "" ? comboBox.SelectedValue : "0"))
                                 {
-                                    if (zd.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
+                                    if (zdOld.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
                                     {
-                                        zd.Dispositivi.Remove(((Dispositivo)e.Row.Item).NumDispositivo);
+                                        zdOld.Dispositivi.Remove(((Dispositivo)e.Row.Item).NumDispositivo);
                                     }
                                 }
                             }
-                            if (!zd0.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
+                            if (!zdNew.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
                             {
-                                zd0.Dispositivi.Add(((Dispositivo)e.Row.Item).NumDispositivo);
+                                zdNew.Dispositivi.Add(((Dispositivo)e.Row.Item).NumDispositivo);
                             }
                         }
                     }
@@ -612,12 +612,12 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                wndFormula wInv = new wndFormula();
-                wInv.Title = this.FindResource("ucScheda.NuovaFormula") + " " + schedaS441.NomeScheda;
-                wInv.ucFormula.scheda = schedaS441;
-                if (wInv.ucFormula.NuovaFormula())
+                wndFormula wnd = new wndFormula();
+                wnd.Title = this.FindResource("ucScheda.NuovaFormula") + " " + schedaS441.NomeScheda;
+                wnd.ucFormula.scheda = schedaS441;
+                if (wnd.ucFormula.NuovaFormula())
                 {
-                    wInv.ShowDialog();
+                    wnd.ShowDialog();
                     this.RefreshControl();
                 }
             }
@@ -662,21 +662,21 @@ namespace S040Configurazione.UserControls
             FileStream fs = null;
             try
             {
-                string ids = "";
+                string titoloLinea = "";
                 if (linea.NumLinea == 1)
                 {
-                    ids = " - " + this.FindResource("Ucc.Linea1");
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea1");
                 }
                 else
                 {
-                    ids = " - " + this.FindResource("Ucc.Linea2");
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea2");
                 }
-                string Barcode = this.FindResource("Dispositivi") + " " + this.FindResource("Scheda") + " " + schedaS441.NomeScheda + ids;
+                string titolo = this.FindResource("Dispositivi") + " " + this.FindResource("Scheda") + " " + schedaS441.NomeScheda + titoloLinea;
 
                 // A4 landscape with the shared margins. FileMode.Create overwrites an existing
                 // file of the same name.
                 doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
-                pdfPage pp = new pdfPage(Barcode, this, true);
+                pdfPage pp = new pdfPage(titolo, this, true);
                 fs = new FileStream(path, FileMode.Create);
                 PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = pp;
