@@ -303,9 +303,8 @@ namespace S040Configurazione.UserControls
             InitializeComponent();
             Style sMax = new Style(typeof(TextBox));
             // Limits typing in the title column to 21 characters, matching CheckTitolazioni.
-            // Columns[2] is the Titolazione column.
             sMax.Setters.Add(new Setter(TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrDispositivi.Columns[2]).EditingElementStyle = sMax;
+            ((DataGridTextColumn)dgrDispositivi.Columns[(int)Colonne.Titolazione]).EditingElementStyle = sMax;
         }
 
         private void dgrDispositivi_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
@@ -594,7 +593,7 @@ namespace S040Configurazione.UserControls
                 {
                     ComboBox comboBox = (ComboBox)e.EditingElement;
                     object canale = comboBox.SelectedValue;
-                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
+                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), this);
                     comboBox.SelectedValue = canale;
                 }
             }
