@@ -21,9 +21,8 @@ namespace S040Configurazione.UserControls
     public partial class ucModuli : System.Windows.Controls.UserControl, ITabbedMDI
     {
         /// <summary>
-        /// These values are compared with DisplayIndex and passed to GetCell, and apriScheda uses
-        /// the same positions as hard-coded Columns[] indices. They must follow the column order in
-        /// the XAML.
+        /// These values are compared with DisplayIndex, passed to GetCell and used as Columns[]
+        /// indices. They must follow the column order in the XAML.
         /// </summary>
         private enum Colonne
         {
@@ -83,11 +82,10 @@ namespace S040Configurazione.UserControls
         {
             InitializeComponent();
 
-            // The label is limited to 21 characters, but only while typing in the grid. Columns[2]
-            // is the label column.
+            // The label is limited to 21 characters, but only while typing in the grid.
             Style s = new Style(typeof(System.Windows.Controls.TextBox));
             s.Setters.Add(new Setter(System.Windows.Controls.TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrModuli.Columns[2]).EditingElementStyle = s;
+            ((DataGridTextColumn)dgrModuli.Columns[(int)Colonne.Titolazione]).EditingElementStyle = s;
         }
 
         public void RefreshControl()
@@ -173,7 +171,7 @@ namespace S040Configurazione.UserControls
                 dgrModuli.ItemsSource = linea.Moduli;
 
                 List<System.Windows.Controls.ComboBoxItem> lstModelloModuli = new List<System.Windows.Controls.ComboBoxItem>();
-                DataGridComboBoxColumn c = (DataGridComboBoxColumn)dgrModuli.Columns[3];
+                DataGridComboBoxColumn c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.Modello];
                 ComboBoxItem cbi = new ComboBoxItem();
                 // Tags 0 to 4 are the ModelloModulo values. Each needs a resource from MModulo0 to
                 // MModulo4, which printing also looks up by number.
@@ -187,18 +185,18 @@ namespace S040Configurazione.UserControls
                 }
                 c.ItemsSource = lstModelloModuli;
 
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[4];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.Zona];
                 c.ItemsSource = Globals.GetZones(schedaS442, linea.NumLinea, false);
 
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[6];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata1];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[7];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata2];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[8];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata3];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[9];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata4];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[10];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata5];
                 c.ItemsSource = lstFormulae;
             }
             catch (Exception ex)
