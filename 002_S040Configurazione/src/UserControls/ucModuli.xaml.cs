@@ -221,10 +221,10 @@ namespace S040Configurazione.UserControls
                     System.Windows.Controls.ComboBox cb = (System.Windows.Controls.ComboBox)e.EditingElement;
                     if (cb.SelectedValue != null)
                     {
-                        // Value 1 is refused. The combo and the row go back to the model stored on
-                        // m, a warning is shown and a rebind is requested. The early return also
+                        // Sconosciuto is refused. The combo and the row go back to the model stored
+                        // on m, a warning is shown and a rebind is requested. The early return also
                         // skips AggiornaZone and the unsaved flag. An empty selection counts as 0.
-                        if (Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0") == 1) //selezionato modello sconosciuto
+                        if (Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0") == (int)S040Configurazione.Classi.ModelloModulo.Sconosciuto) //selezionato modello sconosciuto
                         {
                             cb.SelectedValue = ((Modulo)e.Row.Item).MModulo = m.MModulo;
                             System.Windows.MessageBox.Show(this.FindResource("ErroreModelloSconosciuto").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -260,9 +260,9 @@ namespace S040Configurazione.UserControls
                         }
                     }
 
-                    // Model 0 has no zone. The module leaves its zone's list, the zone is reset
+                    // Model NA has no zone. The module leaves its zone's list, the zone is reset
                     // to 0 and its cell blanked, and BeginningEdit then blocks the zone cell.
-                    if ((int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                     {
                         System.Windows.Controls.DataGridCell dgc = Globals.GetCell(dgrModuli, e.Row, (int)Colonne.Zona);
                         dgc.Content = "";
@@ -272,9 +272,9 @@ namespace S040Configurazione.UserControls
 
                     ((Modulo)e.Row.Item).Abilitato = m.Abilitato = (((Modulo)e.Row.Item).MModulo != S040Configurazione.Classi.ModelloModulo.NA);
                     // Only models that take formulas keep them. For any other model, and for model
-                    // 0, all five formulas and the delay are set to 0. The visible cells are
+                    // NA, all five formulas and the delay are set to 0. The visible cells are
                     // overwritten as well, so they show "NA" and "0" before the next rebind.
-                    if (!SelezionaFormula(((Modulo)e.Row.Item).MModulo) || (int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (!SelezionaFormula(((Modulo)e.Row.Item).MModulo) || ((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                     {
                         System.Windows.Controls.DataGridCell dgc = Globals.GetCell(dgrModuli, e.Row, (int)Colonne.NumFormulaCablata1);
                         dgc.Content = "NA";
@@ -359,7 +359,7 @@ namespace S040Configurazione.UserControls
                 }
                 if (e.Column.DisplayIndex == (int)Colonne.Zona)
                 {
-                    if ((int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                         e.Cancel = true;
                 }
             }
