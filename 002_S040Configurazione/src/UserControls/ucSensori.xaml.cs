@@ -169,33 +169,33 @@ namespace S040Configurazione.UserControls
                 dgrSensori.ItemsSource = linea.Sensori;
 
                 // ModelloSensore
-                List<ComboBoxItem> l1 = new List<ComboBoxItem>();
-                DataGridComboBoxColumn c1 = (DataGridComboBoxColumn)(dgrSensori.Columns[(int)Colonne.Modello]);
-                ComboBoxItem cbi1 = new ComboBoxItem();
+                List<ComboBoxItem> lstModelloSensori = new List<ComboBoxItem>();
+                DataGridComboBoxColumn c = (DataGridComboBoxColumn)(dgrSensori.Columns[(int)Colonne.Modello]);
+                ComboBoxItem cbi = new ComboBoxItem();
                 // Models 0 to 3 take their text from the MSensore0..3 resources. The Tag holds the
                 // enum value that SelectedValuePath maps onto MSensore.
                 for (int i = 0; i <= 3; i++)
                 {
-                    cbi1 = new ComboBoxItem();
-                    cbi1.Content = (this.FindResource("MSensore" + i)).ToString();
-                    cbi1.Tag = (ModelloSensore)i;
-                    l1.Add(cbi1);
+                    cbi = new ComboBoxItem();
+                    cbi.Content = (this.FindResource("MSensore" + i)).ToString();
+                    cbi.Tag = (ModelloSensore)i;
+                    lstModelloSensori.Add(cbi);
                 }
 
                 // BaseIndirizzata is offered only when a sensor of that type already exists, so
                 // those rows still show a matching entry.
                 if (linea.Sensori.FindAll(delegate(Sensore s) { return s.TSensore == TipoSensore.BaseIndirizzata; }).Count > 0)
                 {
-                    cbi1 = new ComboBoxItem();
-                    cbi1.Content = "BaseIndirizzata";
-                    cbi1.Tag = ModelloSensore.BaseIndirizzata;
-                    l1.Add(cbi1);
+                    cbi = new ComboBoxItem();
+                    cbi.Content = "BaseIndirizzata";
+                    cbi.Tag = ModelloSensore.BaseIndirizzata;
+                    lstModelloSensori.Add(cbi);
                 }
-                c1.ItemsSource = l1;
+                c.ItemsSource = lstModelloSensori;
 
                 // NumZona
-                c1 = (DataGridComboBoxColumn)(dgrSensori.Columns[(int)Colonne.Zona]);
-                c1.ItemsSource = Globals.GetZones(scheda, linea.NumLinea, false);
+                c = (DataGridComboBoxColumn)(dgrSensori.Columns[(int)Colonne.Zona]);
+                c.ItemsSource = Globals.GetZones(scheda, linea.NumLinea, false);
             }
             catch (Exception ex)
             {
@@ -350,13 +350,13 @@ namespace S040Configurazione.UserControls
             FileStream fs = null;
             try
             {
-                string linea = "";
+                string titoloLinea = "";
                 // Any line number other than 1 is labelled as Linea2.
                 if (this.linea.NumLinea == 1)
-                    linea = " - " + this.FindResource("Ucc.Linea1");
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea1");
                 else
-                    linea = " - " + this.FindResource("Ucc.Linea2");
-                string titolo = this.FindResource("Sensori") + " " + this.FindResource("Scheda") + " " + this.scheda.NomeScheda + linea;
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea2");
+                string titolo = this.FindResource("Sensori") + " " + this.FindResource("Scheda") + " " + this.scheda.NomeScheda + titoloLinea;
 
                 document = new Document(iTextSharp.text.PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage evento = new pdfPage(titolo, this, true);
