@@ -240,7 +240,7 @@ namespace S040Configurazione.UserControls
                         switch (s.MSensore = ((Sensore)e.Row.Item).MSensore = (ModelloSensore)Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0"))
                         {
                             case ModelloSensore.NA:
-                                s.TSensore = ((Sensore)e.Row.Item).TSensore = 0;
+                                s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.NA;
                                 break;
                             case ModelloSensore.R102:
                                 s.TSensore = ((Sensore)e.Row.Item).TSensore = TipoSensore.Automatico;
@@ -305,8 +305,8 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                // The zone cannot be edited while the model value is 0.
-                if (e.Column.DisplayIndex == (int)Colonne.Zona && ((Sensore)e.Row.Item).MSensore == 0)
+                // The zone cannot be edited while the model is NA.
+                if (e.Column.DisplayIndex == (int)Colonne.Zona && ((Sensore)e.Row.Item).MSensore == ModelloSensore.NA)
                     e.Cancel = true;
             }
             catch (Exception ex)
