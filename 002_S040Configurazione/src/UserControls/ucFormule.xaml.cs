@@ -383,12 +383,12 @@ namespace S040Configurazione.UserControls
                 // never fall below zero and must end at zero. A row's opening bracket is counted
                 // before its closing one, so "(" and ")" on the same row balance. ")" on row 1
                 // followed by "(" on row 2 fails at row 1.
-                foreach (ElementoFormula headerParentesi in formula.ElementiFormula)
+                foreach (ElementoFormula ef in formula.ElementiFormula)
                 {
-                    if (headerParentesi.ParentesiAperta == "(")
+                    if (ef.ParentesiAperta == "(")
                         pAperte++;
 
-                    if (headerParentesi.ParentesiChiusa == ")")
+                    if (ef.ParentesiChiusa == ")")
                     {
                         pAperte--;
                         if (pAperte < 0)
@@ -410,9 +410,8 @@ namespace S040Configurazione.UserControls
                 {
                     // The last row must have no operator and every earlier row must have one. For
                     // example, A AND B needs the operator only on row 1.
-                    int lastEl = formula.ElementiFormula.Count - 1;
-                    ElementoFormula elELast = formula.ElementiFormula[lastEl];
-                    if (elELast.TOperatore != TipoOperatore.NA)
+                    ElementoFormula ultimoElemento = formula.ElementiFormula[formula.ElementiFormula.Count - 1];
+                    if (ultimoElemento.TOperatore != TipoOperatore.NA)
                     {
                         MessageBox.Show(this.FindResource("ucFormule.avvOperatore").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return false;
