@@ -71,7 +71,7 @@ namespace S040Configurazione.UserControls
 
         void BuildListFormulas(int numeroFormula)
         {
-            txtNumeroFormula.Items.Add(numeroFormula);
+            cmbNumeroFormula.Items.Add(numeroFormula);
 
             // Formula numbers start at 10. The given number goes first, and every unused number
             // from 10 to MaxNumeroFormule follows. It is skipped in the loop so it is not listed
@@ -80,7 +80,7 @@ namespace S040Configurazione.UserControls
             {
                 if (scheda.Formule.FindAll(p => p.Numero == i).Count <= 0 && i != numeroFormula)
                 {
-                    txtNumeroFormula.Items.Add(i);
+                    cmbNumeroFormula.Items.Add(i);
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace S040Configurazione.UserControls
                 else
                 {
                     BuildListFormulas(nf);
-                    txtNumeroFormula.Text = nf.ToString();
+                    cmbNumeroFormula.Text = nf.ToString();
                     // The grid edits formula.ElementiFormula directly, so every cell change lands
                     // in the formula object before any save.
                     dgrElementiFormula.ItemsSource = formula.ElementiFormula;
@@ -138,7 +138,7 @@ namespace S040Configurazione.UserControls
                 nuovaFormula = false;
 
                 //Carica i dati nei controlli
-                txtNumeroFormula.Text = formula.Numero.ToString();
+                cmbNumeroFormula.Text = formula.Numero.ToString();
 
                 dgrElementiFormula.ItemsSource = formula.ElementiFormula;
                 this.ImpostaDatagrid();
@@ -484,7 +484,7 @@ namespace S040Configurazione.UserControls
         public bool CompilaOggetto()
         {
             // A null selection converts to 0.
-            formula.Numero = Convert.ToInt32(txtNumeroFormula.SelectedValue);
+            formula.Numero = Convert.ToInt32(cmbNumeroFormula.SelectedValue);
             return true;
         }
 
@@ -492,7 +492,7 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                int nuovoNumero = Convert.ToInt32(txtNumeroFormula.SelectedValue);
+                int nuovoNumero = Convert.ToInt32(cmbNumeroFormula.SelectedValue);
 
                 // Se sto cercando di salvare la nuova formula con lo stesso numero di una formula esistente mando un errore
                 int i = scheda.Formule.Where(f => f.Numero == nuovoNumero && f.Numero != formula.Numero).Count();
@@ -500,7 +500,7 @@ namespace S040Configurazione.UserControls
                 if (i > 0)
                 {
                     MessageBox.Show(this.FindResource("ucFormule.avvNumeroEsistente").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    txtNumeroFormula.Focus();
+                    cmbNumeroFormula.Focus();
                     return false;
                 }
 
