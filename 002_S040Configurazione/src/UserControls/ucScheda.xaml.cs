@@ -149,8 +149,7 @@ namespace S040Configurazione.UserControls
             }
             if (unsaved)
             {
-                MessageBoxResult res = System.Windows.MessageBox.Show(this.FindResource("MsgSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
-                switch (res)
+                switch (System.Windows.MessageBox.Show(this.FindResource("MsgSalva").ToString(), App.App_Name, MessageBoxButton.YesNoCancel, MessageBoxImage.Question))
                 {
                     // Cancel keeps the tab open. No lets it close and drops the changes.
                     case MessageBoxResult.Cancel:
