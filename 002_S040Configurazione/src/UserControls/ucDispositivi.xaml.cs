@@ -303,9 +303,8 @@ namespace S040Configurazione.UserControls
             InitializeComponent();
             Style sMax = new Style(typeof(TextBox));
             // Limits typing in the title column to 21 characters, matching CheckTitolazioni.
-            // Columns[2] is the Titolazione column.
             sMax.Setters.Add(new Setter(TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrDispositivi.Columns[2]).EditingElementStyle = sMax;
+            ((DataGridTextColumn)dgrDispositivi.Columns[(int)Colonne.Titolazione]).EditingElementStyle = sMax;
         }
 
         private void dgrDispositivi_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
@@ -452,26 +451,26 @@ namespace S040Configurazione.UserControls
                     // if it is absent, so each number appears at most once per zone.
                     if (e.Column.DisplayIndex == (int)Colonne.Zona)
                     {
-                        ComboBox comboBox0 = (ComboBox)e.EditingElement;
-                        if (comboBox0.SelectedValue != null)
+                        ComboBox comboBox = (ComboBox)e.EditingElement;
+                        if (comboBox.SelectedValue != null)
                         {
                             zonaOld = d.NumZona;
-                            ((Dispositivo)e.Row.Item).NumZona = d.NumZona = (Convert.ToInt32(comboBox0.SelectedValue.ToString() != "" ? comboBox0.SelectedValue : "0"));
-                            ZonaDispositivo zd = linea.GetZoneFromNum(zonaOld);
-                            ZonaDispositivo zd0 = linea.GetZoneFromNum(((Dispositivo)e.Row.Item).NumZona);
+                            ((Dispositivo)e.Row.Item).NumZona = d.NumZona = (Convert.ToInt32(comboBox.SelectedValue.ToString() != "" ? comboBox.SelectedValue : "0"));
+                            ZonaDispositivo zdOld = linea.GetZoneFromNum(zonaOld);
+                            ZonaDispositivo zdNew = linea.GetZoneFromNum(((Dispositivo)e.Row.Item).NumZona);
                             if (zonaOld != 0)
                             {
-                                if (zonaOld != Convert.ToInt32(comboBox0.SelectedValue.ToString() != "" ? comboBox0.SelectedValue : "0"))
+                                if (zonaOld != Convert.ToInt32(comboBox.SelectedValue.ToString() != "" ? comboBox.SelectedValue : "0"))
                                 {
-                                    if (zd.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
+                                    if (zdOld.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
                                     {
-                                        zd.Dispositivi.Remove(((Dispositivo)e.Row.Item).NumDispositivo);
+                                        zdOld.Dispositivi.Remove(((Dispositivo)e.Row.Item).NumDispositivo);
                                     }
                                 }
                             }
-                            if (!zd0.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
+                            if (!zdNew.Dispositivi.Contains(((Dispositivo)e.Row.Item).NumDispositivo))
                             {
-                                zd0.Dispositivi.Add(((Dispositivo)e.Row.Item).NumDispositivo);
+                                zdNew.Dispositivi.Add(((Dispositivo)e.Row.Item).NumDispositivo);
                             }
                         }
                     }
@@ -594,7 +593,7 @@ namespace S040Configurazione.UserControls
                 {
                     ComboBox comboBox = (ComboBox)e.EditingElement;
                     object canale = comboBox.SelectedValue;
-                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), (ucDispositivi)this);
+                    comboBox.ItemsSource = Globals.GetCanaliIngressoDispositivo(SelezionaFormula(((Dispositivo)e.Row.Item).TDispositivo), this);
                     comboBox.SelectedValue = canale;
                 }
             }
@@ -612,12 +611,12 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                wndFormula wInv = new wndFormula();
-                wInv.Title = this.FindResource("ucScheda.NuovaFormula") + " " + schedaS441.NomeScheda;
-                wInv.ucFormula.scheda = schedaS441;
-                if (wInv.ucFormula.NuovaFormula())
+                wndFormula wnd = new wndFormula();
+                wnd.Title = this.FindResource("ucScheda.NuovaFormula") + " " + schedaS441.NomeScheda;
+                wnd.ucFormula.scheda = schedaS441;
+                if (wnd.ucFormula.NuovaFormula())
                 {
-                    wInv.ShowDialog();
+                    wnd.ShowDialog();
                     this.RefreshControl();
                 }
             }
@@ -662,21 +661,21 @@ namespace S040Configurazione.UserControls
             FileStream fs = null;
             try
             {
-                string ids = "";
+                string titoloLinea = "";
                 if (linea.NumLinea == 1)
                 {
-                    ids = " - " + this.FindResource("Ucc.Linea1");
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea1");
                 }
                 else
                 {
-                    ids = " - " + this.FindResource("Ucc.Linea2");
+                    titoloLinea = " - " + this.FindResource("Ucc.Linea2");
                 }
-                string Barcode = this.FindResource("Dispositivi") + " " + this.FindResource("Scheda") + " " + schedaS441.NomeScheda + ids;
+                string titolo = this.FindResource("Dispositivi") + " " + this.FindResource("Scheda") + " " + schedaS441.NomeScheda + titoloLinea;
 
                 // A4 landscape with the shared margins. FileMode.Create overwrites an existing
                 // file of the same name.
                 doc = new Document(PageSize.A4.Rotate(), Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
-                pdfPage pp = new pdfPage(Barcode, this, true);
+                pdfPage pp = new pdfPage(titolo, this, true);
                 fs = new FileStream(path, FileMode.Create);
                 PdfWriter writer = PdfWriter.GetInstance(doc, fs);
                 writer.PageEvent = pp;
@@ -688,106 +687,106 @@ namespace S040Configurazione.UserControls
                 if (linea.Dispositivi.Count > 0)
                 {
                     //larghezze delle colonne della tabella dei dispositivi
-                    int[] wsizesMisure = new int[] { 2, 3, 4, 11, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3 };
-                    iTextSharp.text.Table dttMisure = new iTextSharp.text.Table(14);
+                    int[] widths = new int[] { 2, 3, 4, 11, 2, 3, 3, 3, 3, 3, 3, 3, 3, 3 };
+                    iTextSharp.text.Table tabella = new iTextSharp.text.Table(14);
 
                     //andiamo a fissare le caratteristiche della tabella dei dispositivi
-                    dttMisure.Width = 100;
-                    dttMisure.Spacing = 1f;
-                    dttMisure.Padding = 1f;
-                    dttMisure.BorderColor = iTextSharp.text.BaseColor.Black;
-                    dttMisure.SetWidths(wsizesMisure);
+                    tabella.Width = 100;
+                    tabella.Spacing = 1f;
+                    tabella.Padding = 1f;
+                    tabella.BorderColor = iTextSharp.text.BaseColor.Black;
+                    tabella.SetWidths(widths);
 
                     //allineamento di default delle celle = a sinistra
-                    dttMisure.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
+                    tabella.DefaultHorizontalAlignment = Element.ALIGN_LEFT;
 
                     //allineamento verticale di default delle celle = centrato
-                    dttMisure.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
+                    tabella.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
 
-                    Cell dtcMac = new Cell(new Phrase("Num.", f2));
-                    dttMisure.AddCell(dtcMac);
+                    Cell cell = new Cell(new Phrase("Num.", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("Abilitato").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("Abilitato").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("Titolazione").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("Titolazione").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("ModelloDispositivo").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("ModelloDispositivo").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("NumZona").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("NumZona").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh1").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh1").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh2").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh2").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh3").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh3").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh4").ToString(), f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase(this.FindResource("RitardoAttivazioneCh4").ToString(), f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 1", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 1", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 2", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 2", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 3", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 3", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 4", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 4", f2));
+                    tabella.AddCell(cell);
 
-                    dtcMac = new Cell(new Phrase("Formula 5", f2));
-                    dttMisure.AddCell(dtcMac);
+                    cell = new Cell(new Phrase("Formula 5", f2));
+                    tabella.AddCell(cell);
 
                     foreach (Dispositivo d in linea.Dispositivi)
                     {
-                        dtcMac = new Cell(new Phrase(d.NumDispositivo.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.NumDispositivo.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.Abilitato ? "X" : " ", f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.Abilitato ? "X" : " ", f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.Titolazione, f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.Titolazione, f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(this.GetDispositivoTipo(d.TDispositivo), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(this.GetDispositivoTipo(d.TDispositivo), f));
+                        tabella.AddCell(cell);
 
                         // Zone 0 prints blank. Otherwise the zone's title is printed instead of
                         // its number.
-                        dtcMac = new Cell(new Phrase(d.NumZona == 0 ? " " : linea.GetZoneFromNum(d.NumZona).sTitolazione, f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.NumZona == 0 ? " " : linea.GetZoneFromNum(d.NumZona).sTitolazione, f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh1.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh1.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh2.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh2.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh3.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh3.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dtcMac = new Cell(new Phrase(d.RitardoAttivazioneCh4.ToString(), f));
-                        dttMisure.AddCell(dtcMac);
+                        cell = new Cell(new Phrase(d.RitardoAttivazioneCh4.ToString(), f));
+                        tabella.AddCell(cell);
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula1, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula1, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula2, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula2, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula3, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula3, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula4, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula4, f));
 
-                        dttMisure.AddCell(this.AddCellFormula(d.Formula5, f));
+                        tabella.AddCell(this.AddCellFormula(d.Formula5, f));
                     }
-                    doc.Add(dttMisure);
+                    doc.Add(tabella);
                 }
                 #endregion
                 doc.Close();

@@ -71,7 +71,7 @@ namespace S040Configurazione.UserControls
 
         void BuildListFormulas(int numeroFormula)
         {
-            txtNumeroFormula.Items.Add(numeroFormula);
+            cmbNumeroFormula.Items.Add(numeroFormula);
 
             // Formula numbers start at 10. The given number goes first, and every unused number
             // from 10 to MaxNumeroFormule follows. It is skipped in the loop so it is not listed
@@ -80,7 +80,7 @@ namespace S040Configurazione.UserControls
             {
                 if (scheda.Formule.FindAll(p => p.Numero == i).Count <= 0 && i != numeroFormula)
                 {
-                    txtNumeroFormula.Items.Add(i);
+                    cmbNumeroFormula.Items.Add(i);
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace S040Configurazione.UserControls
                 else
                 {
                     BuildListFormulas(nf);
-                    txtNumeroFormula.Text = nf.ToString();
+                    cmbNumeroFormula.Text = nf.ToString();
                     // The grid edits formula.ElementiFormula directly, so every cell change lands
                     // in the formula object before any save.
                     dgrElementiFormula.ItemsSource = formula.ElementiFormula;
@@ -138,7 +138,7 @@ namespace S040Configurazione.UserControls
                 nuovaFormula = false;
 
                 //Carica i dati nei controlli
-                txtNumeroFormula.Text = formula.Numero.ToString();
+                cmbNumeroFormula.Text = formula.Numero.ToString();
 
                 dgrElementiFormula.ItemsSource = formula.ElementiFormula;
                 this.ImpostaDatagrid();
@@ -383,12 +383,12 @@ namespace S040Configurazione.UserControls
                 // never fall below zero and must end at zero. A row's opening bracket is counted
                 // before its closing one, so "(" and ")" on the same row balance. ")" on row 1
                 // followed by "(" on row 2 fails at row 1.
-                foreach (ElementoFormula headerParentesi in formula.ElementiFormula)
+                foreach (ElementoFormula ef in formula.ElementiFormula)
                 {
-                    if (headerParentesi.ParentesiAperta == "(")
+                    if (ef.ParentesiAperta == "(")
                         pAperte++;
 
-                    if (headerParentesi.ParentesiChiusa == ")")
+                    if (ef.ParentesiChiusa == ")")
                     {
                         pAperte--;
                         if (pAperte < 0)
@@ -410,9 +410,8 @@ namespace S040Configurazione.UserControls
                 {
                     // The last row must have no operator and every earlier row must have one. For
                     // example, A AND B needs the operator only on row 1.
-                    int lastEl = formula.ElementiFormula.Count - 1;
-                    ElementoFormula elELast = formula.ElementiFormula[lastEl];
-                    if (elELast.TOperatore != TipoOperatore.NA)
+                    ElementoFormula ultimoElemento = formula.ElementiFormula[formula.ElementiFormula.Count - 1];
+                    if (ultimoElemento.TOperatore != TipoOperatore.NA)
                     {
                         MessageBox.Show(this.FindResource("ucFormule.avvOperatore").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return false;
@@ -485,7 +484,7 @@ namespace S040Configurazione.UserControls
         public bool CompilaOggetto()
         {
             // A null selection converts to 0.
-            formula.Numero = Convert.ToInt32(txtNumeroFormula.SelectedValue);
+            formula.Numero = Convert.ToInt32(cmbNumeroFormula.SelectedValue);
             return true;
         }
 
@@ -493,7 +492,7 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                int nuovoNumero = Convert.ToInt32(txtNumeroFormula.SelectedValue);
+                int nuovoNumero = Convert.ToInt32(cmbNumeroFormula.SelectedValue);
 
                 // Se sto cercando di salvare la nuova formula con lo stesso numero di una formula esistente mando un errore
                 int i = scheda.Formule.Where(f => f.Numero == nuovoNumero && f.Numero != formula.Numero).Count();
@@ -501,7 +500,7 @@ namespace S040Configurazione.UserControls
                 if (i > 0)
                 {
                     MessageBox.Show(this.FindResource("ucFormule.avvNumeroEsistente").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    txtNumeroFormula.Focus();
+                    cmbNumeroFormula.Focus();
                     return false;
                 }
 

@@ -21,9 +21,8 @@ namespace S040Configurazione.UserControls
     public partial class ucModuli : System.Windows.Controls.UserControl, ITabbedMDI
     {
         /// <summary>
-        /// These values are compared with DisplayIndex and passed to GetCell, and apriScheda uses
-        /// the same positions as hard-coded Columns[] indices. They must follow the column order in
-        /// the XAML.
+        /// These values are compared with DisplayIndex, passed to GetCell and used as Columns[]
+        /// indices. They must follow the column order in the XAML.
         /// </summary>
         private enum Colonne
         {
@@ -83,11 +82,10 @@ namespace S040Configurazione.UserControls
         {
             InitializeComponent();
 
-            // The label is limited to 21 characters, but only while typing in the grid. Columns[2]
-            // is the label column.
+            // The label is limited to 21 characters, but only while typing in the grid.
             Style s = new Style(typeof(System.Windows.Controls.TextBox));
             s.Setters.Add(new Setter(System.Windows.Controls.TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrModuli.Columns[2]).EditingElementStyle = s;
+            ((DataGridTextColumn)dgrModuli.Columns[(int)Colonne.Titolazione]).EditingElementStyle = s;
         }
 
         public void RefreshControl()
@@ -173,7 +171,7 @@ namespace S040Configurazione.UserControls
                 dgrModuli.ItemsSource = linea.Moduli;
 
                 List<System.Windows.Controls.ComboBoxItem> lstModelloModuli = new List<System.Windows.Controls.ComboBoxItem>();
-                DataGridComboBoxColumn c = (DataGridComboBoxColumn)dgrModuli.Columns[3];
+                DataGridComboBoxColumn c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.Modello];
                 ComboBoxItem cbi = new ComboBoxItem();
                 // Tags 0 to 4 are the ModelloModulo values. Each needs a resource from MModulo0 to
                 // MModulo4, which printing also looks up by number.
@@ -187,18 +185,18 @@ namespace S040Configurazione.UserControls
                 }
                 c.ItemsSource = lstModelloModuli;
 
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[4];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.Zona];
                 c.ItemsSource = Globals.GetZones(schedaS442, linea.NumLinea, false);
 
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[6];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata1];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[7];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata2];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[8];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata3];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[9];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata4];
                 c.ItemsSource = lstFormulae;
-                c = (DataGridComboBoxColumn)dgrModuli.Columns[10];
+                c = (DataGridComboBoxColumn)dgrModuli.Columns[(int)Colonne.NumFormulaCablata5];
                 c.ItemsSource = lstFormulae;
             }
             catch (Exception ex)
@@ -223,10 +221,10 @@ namespace S040Configurazione.UserControls
                     System.Windows.Controls.ComboBox cb = (System.Windows.Controls.ComboBox)e.EditingElement;
                     if (cb.SelectedValue != null)
                     {
-                        // Value 1 is refused. The combo and the row go back to the model stored on
-                        // m, a warning is shown and a rebind is requested. The early return also
+                        // Sconosciuto is refused. The combo and the row go back to the model stored
+                        // on m, a warning is shown and a rebind is requested. The early return also
                         // skips AggiornaZone and the unsaved flag. An empty selection counts as 0.
-                        if (Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0") == 1) //selezionato modello sconosciuto
+                        if (Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0") == (int)S040Configurazione.Classi.ModelloModulo.Sconosciuto) //selezionato modello sconosciuto
                         {
                             cb.SelectedValue = ((Modulo)e.Row.Item).MModulo = m.MModulo;
                             System.Windows.MessageBox.Show(this.FindResource("ErroreModelloSconosciuto").ToString(), App.App_Name, MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -262,9 +260,9 @@ namespace S040Configurazione.UserControls
                         }
                     }
 
-                    // Model 0 has no zone. The module leaves its zone's list, the zone is reset
+                    // Model NA has no zone. The module leaves its zone's list, the zone is reset
                     // to 0 and its cell blanked, and BeginningEdit then blocks the zone cell.
-                    if ((int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                     {
                         System.Windows.Controls.DataGridCell dgc = Globals.GetCell(dgrModuli, e.Row, (int)Colonne.Zona);
                         dgc.Content = "";
@@ -274,9 +272,9 @@ namespace S040Configurazione.UserControls
 
                     ((Modulo)e.Row.Item).Abilitato = m.Abilitato = (((Modulo)e.Row.Item).MModulo != S040Configurazione.Classi.ModelloModulo.NA);
                     // Only models that take formulas keep them. For any other model, and for model
-                    // 0, all five formulas and the delay are set to 0. The visible cells are
+                    // NA, all five formulas and the delay are set to 0. The visible cells are
                     // overwritten as well, so they show "NA" and "0" before the next rebind.
-                    if (!SelezionaFormula(((Modulo)e.Row.Item).MModulo) || (int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (!SelezionaFormula(((Modulo)e.Row.Item).MModulo) || ((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                     {
                         System.Windows.Controls.DataGridCell dgc = Globals.GetCell(dgrModuli, e.Row, (int)Colonne.NumFormulaCablata1);
                         dgc.Content = "NA";
@@ -361,7 +359,7 @@ namespace S040Configurazione.UserControls
                 }
                 if (e.Column.DisplayIndex == (int)Colonne.Zona)
                 {
-                    if ((int)((Modulo)e.Row.Item).MModulo == 0)
+                    if (((Modulo)e.Row.Item).MModulo == S040Configurazione.Classi.ModelloModulo.NA)
                         e.Cancel = true;
                 }
             }
