@@ -463,7 +463,7 @@ namespace S040Configurazione.UserControls
                 App.log.WriteLog(this.GetType().Name, "GetScrollViewer", "Errore", e);
             }
         }
-        private void btnbtnNuovaFormula_Click(object sender, RoutedEventArgs e)
+        private void btnNuovaFormula_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -482,7 +482,7 @@ namespace S040Configurazione.UserControls
             }
             catch (Exception ex)
             {
-                App.log.WriteLog(this.GetType().Name, "btnbtnNuovaFormula_Click", "Errore nel caricamento della nuova formula", ex);
+                App.log.WriteLog(this.GetType().Name, "btnNuovaFormula_Click", "Errore nel caricamento della nuova formula", ex);
             }
         }
 

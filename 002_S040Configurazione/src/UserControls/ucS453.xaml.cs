@@ -400,7 +400,7 @@ namespace S040Configurazione.UserControls
 
         #region Eventi Controlli Specifici
 
-        private void btnbtnNuovaFormula_Click(object sender, RoutedEventArgs e)
+        private void btnNuovaFormula_Click(object sender, RoutedEventArgs e)
         {
             try
             {
