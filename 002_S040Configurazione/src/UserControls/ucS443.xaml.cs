@@ -22,7 +22,7 @@ namespace S040Configurazione.UserControls
         public SchedaS443 schedaS443;
         private ScrollViewer sv;
         private bool unsaved = false;
-        delClosed ch;
+        delClosed closeInitiated;
 
         public ucS443(string n)
         {
@@ -37,9 +37,9 @@ namespace S040Configurazione.UserControls
             ((DataGridTextColumn)dgrRele.Columns[(int)Colonne.T1]).EditingElementStyle = ss;
             ((DataGridTextColumn)dgrRele.Columns[(int)Colonne.T2]).EditingElementStyle = ss;
             ((DataGridTextColumn)dgrRele.Columns[(int)Colonne.T3]).EditingElementStyle = ss;
-            Style sss = new Style(typeof(System.Windows.Controls.TextBox));
-            sss.Setters.Add(new Setter(System.Windows.Controls.TextBox.MaxLengthProperty, 1));
-            ((DataGridTextColumn)dgrRele.Columns[(int)Colonne.CT]).EditingElementStyle = sss;
+            Style ssCT = new Style(typeof(System.Windows.Controls.TextBox));
+            ssCT.Setters.Add(new Setter(System.Windows.Controls.TextBox.MaxLengthProperty, 1));
+            ((DataGridTextColumn)dgrRele.Columns[(int)Colonne.CT]).EditingElementStyle = ssCT;
         }
 
         /// <summary>
@@ -47,33 +47,33 @@ namespace S040Configurazione.UserControls
         /// </summary>
         public event delClosed CloseInitiated
         {
-            // Lock-free add: if another thread replaced ch between the read and the swap,
-            // CompareExchange returns the newer delegate and the loop retries with it, so no
-            // subscriber is lost.
+            // Lock-free add: if another thread replaced closeInitiated between the read and the
+            // swap, CompareExchange returns the newer delegate and the loop retries with it, so
+            // no subscriber is lost.
             add
             {
-                delClosed handler2;
-                delClosed cH = ch;
+                delClosed prevHandler;
+                delClosed handler = closeInitiated;
                 do
                 {
-                    handler2 = cH;
-                    delClosed handler3 = (delClosed)Delegate.Combine(handler2, value);
-                    cH = System.Threading.Interlocked.CompareExchange<delClosed>(ref ch, handler3, handler2);
+                    prevHandler = handler;
+                    delClosed newHandler = (delClosed)Delegate.Combine(prevHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<delClosed>(ref closeInitiated, newHandler, prevHandler);
                 }
-                while (cH != handler2);
+                while (handler != prevHandler);
             }
             // Same retry loop as add, so concurrent removes and adds don't overwrite each other.
             remove
             {
-                delClosed handler2;
-                delClosed cH = ch;
+                delClosed prevHandler;
+                delClosed handler = closeInitiated;
                 do
                 {
-                    handler2 = cH;
-                    delClosed handler3 = (delClosed)Delegate.Remove(handler2, value);
-                    cH = System.Threading.Interlocked.CompareExchange<delClosed>(ref ch, handler3, handler2);
+                    prevHandler = handler;
+                    delClosed newHandler = (delClosed)Delegate.Remove(prevHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<delClosed>(ref closeInitiated, newHandler, prevHandler);
                 }
-                while (cH != handler2);
+                while (handler != prevHandler);
             }
         }
 
@@ -139,7 +139,7 @@ namespace S040Configurazione.UserControls
                 // repeated prints get distinct names.
                 Globals.Stampa(ref f, "S443-" + System.DateTime.Now.ToString("dd-MM-yyyy-HHmmss") + ".pdf");
 
-                Process PDFU = new Process();
+                Process p = new Process();
                 if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     try
@@ -148,9 +148,9 @@ namespace S040Configurazione.UserControls
                         // without error.
                         if (StampaScheda(f.FileName))
                         {
-                            PDFU.EnableRaisingEvents = false;
-                            PDFU.StartInfo.FileName = f.FileName;
-                            PDFU.Start();
+                            p.EnableRaisingEvents = false;
+                            p.StartInfo.FileName = f.FileName;
+                            p.Start();
                         }
                         else
                         {
