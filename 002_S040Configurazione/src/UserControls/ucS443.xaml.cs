@@ -309,11 +309,9 @@ namespace S040Configurazione.UserControls
                     DataGridCell dcz = Globals.GetCell(dgrRele, e.Row, (int)Colonne.Zona);
 
                     dcl.Content = "0";
-                    r = ((Rele)e.Row.Item);
                     r.NumLinea = 0;
 
                     dcz.Content = "0";
-                    r = ((Rele)e.Row.Item);
                     r.NumZona = 0;
                 }
                 if (e.EditAction == DataGridEditAction.Commit && (Colonne)e.Column.DisplayIndex == Colonne.Unita)
@@ -326,11 +324,9 @@ namespace S040Configurazione.UserControls
                     DataGridCell dcz = Globals.GetCell(dgrRele, e.Row, (int)Colonne.Zona);
 
                     dcl.Content = "0";
-                    r = ((Rele)e.Row.Item);
                     r.NumLinea = 0;
 
                     dcz.Content = "0";
-                    r = ((Rele)e.Row.Item);
                     r.NumZona = 0;
                 }
                 if (e.EditAction == DataGridEditAction.Commit && (Colonne)e.Column.DisplayIndex == Colonne.Linea)
