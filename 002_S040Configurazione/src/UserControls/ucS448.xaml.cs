@@ -48,13 +48,13 @@ namespace S040Configurazione.UserControls
 
         #region Implementazione delle interfacce
 
-        private delClosed cg;
+        private delClosed closeInitiated;
 
         public event delClosed CloseInitiated
         {
             add
             {
-                delClosed dgCurrent = cg;
+                delClosed dgCurrent = closeInitiated;
                 delClosed dg;
                 do
                 {
@@ -62,20 +62,20 @@ namespace S040Configurazione.UserControls
                     delClosed dgWanted = (delClosed)Delegate.Combine(dg, value);
                     // Lock-free add: if another thread swapped the delegate between the read and
                     // the exchange, the loop retries with the newer value, so no handler is lost.
-                    dgCurrent = Interlocked.CompareExchange(ref cg, dgWanted, dg);
+                    dgCurrent = Interlocked.CompareExchange(ref closeInitiated, dgWanted, dg);
                 }
                 while (dgCurrent != dg);
             }
             remove
             {
-                delClosed dgCurrent = cg;
+                delClosed dgCurrent = closeInitiated;
                 delClosed dg;
                 do
                 {
                     // Same retry loop as add, so a concurrent add or remove is never overwritten.
                     dg = dgCurrent;
                     delClosed dgWanted = (delClosed)Delegate.Remove(dg, value);
-                    dgCurrent = Interlocked.CompareExchange(ref cg, dgWanted, dg);
+                    dgCurrent = Interlocked.CompareExchange(ref closeInitiated, dgWanted, dg);
                 }
                 while (dgCurrent != dg);
             }
@@ -195,7 +195,7 @@ namespace S040Configurazione.UserControls
 
                 DataGridComboBoxColumn colType = ((DataGridComboBoxColumn)dgrLinee.Columns[3]);
                 ComboBoxItem cbi;
-                List<ComboBoxItem> lcbi = new List<ComboBoxItem>();
+                List<ComboBoxItem> items = new List<ComboBoxItem>();
                 // Items 0 to 4 map one-to-one to TipoLinea values. The resources TLinea0 to
                 // TLinea4 must exist, or FindResource throws and the error is logged.
                 for (int i = 0; i <= 4; i++)
@@ -203,10 +203,10 @@ namespace S040Configurazione.UserControls
                     cbi = new ComboBoxItem();
                     cbi.Content = FindResource("TLinea" + i).ToString();
                     cbi.Tag = (TipoLinea)i;
-                    lcbi.Add(cbi);
+                    items.Add(cbi);
 
                 }
-                colType.ItemsSource = lcbi;
+                colType.ItemsSource = items;
             }
             catch (Exception E)
             {
