@@ -43,7 +43,7 @@ namespace S040Configurazione.UserControls
             // Labels are capped at 21 characters. The column index here must stay on the
             // Titolazione column of the XAML.
             style.Setters.Add(new Setter(TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrLinee.Columns[2]).EditingElementStyle = style;
+            ((DataGridTextColumn)dgrLinee.Columns[(int)Colonne.Titolazione]).EditingElementStyle = style;
         }
 
         #region Implementazione delle interfacce
@@ -193,7 +193,7 @@ namespace S040Configurazione.UserControls
                 dgrLinee.ItemsSource = null;
                 dgrLinee.ItemsSource = scheda.Linee;
 
-                DataGridComboBoxColumn colType = ((DataGridComboBoxColumn)dgrLinee.Columns[3]);
+                DataGridComboBoxColumn colType = ((DataGridComboBoxColumn)dgrLinee.Columns[(int)Colonne.Tipo]);
                 ComboBoxItem cbi;
                 List<ComboBoxItem> items = new List<ComboBoxItem>();
                 // Items 0 to 4 map one-to-one to TipoLinea values. The resources TLinea0 to
@@ -240,7 +240,7 @@ namespace S040Configurazione.UserControls
                             }
                             ((LineaS448)e.Row.Item).TLinea = ln.TLinea = (TipoLinea)(Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0"));
                         }
-                        ((LineaS448)e.Row.Item).Abilitata = ln.Abilitata = ((int)((LineaS448)e.Row.Item).TLinea != 0 && ((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NonUtilizzata);
+                        ((LineaS448)e.Row.Item).Abilitata = ln.Abilitata = (((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NA && ((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NonUtilizzata);
                     }
                 }
                 // Every edit end, committed or cancelled, marks the board as unsaved.
