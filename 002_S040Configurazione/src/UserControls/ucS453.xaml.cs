@@ -215,20 +215,20 @@ namespace S040Configurazione.UserControls
                 // the swap because replacing ItemsSource drops the current selection.
                 if (e.Column.DisplayIndex == (int)Colonne.Linea)
                 {
-                    var NumLinea = (ComboBox)e.EditingElement;
+                    var cmb = (ComboBox)e.EditingElement;
                     var r = (OutCtr) e.Row.Item;
                     var modScheda = Globals.Impianto.GetModuleFromName(r.Unita);
-                    if (modScheda != null) NumLinea.ItemsSource = Globals.GetLines(modScheda);
-                    NumLinea.SelectedValue = r.NumLinea;
+                    if (modScheda != null) cmb.ItemsSource = Globals.GetLines(modScheda);
+                    cmb.SelectedValue = r.NumLinea;
                 }
                 if (e.Column.DisplayIndex == (int)Colonne.Zona)
                 {
-                    var NumLinea = (ComboBox)e.EditingElement;
+                    var cmb = (ComboBox)e.EditingElement;
                     var r = (OutCtr) e.Row.Item;
                     var modScheda = Globals.Impianto.GetModuleFromName(r.Unita);
                     // Zones are narrowed by both the module and the row's line.
-                    if (modScheda != null) NumLinea.ItemsSource = Globals.GetZones(modScheda, r.NumLinea, true);
-                    NumLinea.SelectedValue = r.NumZona;
+                    if (modScheda != null) cmb.ItemsSource = Globals.GetZones(modScheda, r.NumLinea, true);
+                    cmb.SelectedValue = r.NumZona;
                 }
             }
             catch (Exception exc)
@@ -404,14 +404,14 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                var wFormul = new Forms.wndFormula();
-                wFormul.Title = (FindResource("ucScheda.NuovaFormula").ToString() + " " + schedaS453.NomeScheda);
-                wFormul.ucFormula.scheda = schedaS453;
+                var wFormula = new Forms.wndFormula();
+                wFormula.Title = (FindResource("ucScheda.NuovaFormula").ToString() + " " + schedaS453.NomeScheda);
+                wFormula.ucFormula.scheda = schedaS453;
                 // The dialog opens only when a new formula can be started. The lists are rebuilt
                 // in any case so the complex formula column offers what was added.
-                if (wFormul.ucFormula.NuovaFormula())
+                if (wFormula.ucFormula.NuovaFormula())
                 {
-                    wFormul.ShowDialog();
+                    wFormula.ShowDialog();
                 }
                 dgrRele.ItemsSource = null;
                 apriScheda();
@@ -495,38 +495,38 @@ namespace S040Configurazione.UserControls
                     Tabella1.AddCell(c1);
                     c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(FindResource("FormulaComplessa1").ToString(), headerFont));
                     Tabella1.AddCell(c1);
-                    foreach (OutCtr ing in schedaS453.Uscite)
+                    foreach (OutCtr uscita in schedaS453.Uscite)
                     {
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.NumOutput.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.NumOutput.ToString(), cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.TempoT1.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.TempoT1.ToString(), cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.DurataT2.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.DurataT2.ToString(), cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.DurataT3.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.DurataT3.ToString(), cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.ContatoreCT.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.ContatoreCT.ToString(), cellFont));
                         Tabella1.AddCell(c1);
                         // Formula 0 prints "NA"; any other number n prints with the text of
                         // resource "FormCablata" + n, for example 2 with "FormCablata2".
-                        if (ing.NumFormulaCablata != 0)
+                        if (uscita.NumFormulaCablata != 0)
                         {
-                            c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.NumFormulaCablata + " - " + FindResource("FormCablata" + ing.NumFormulaCablata), cellFont));
+                            c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.NumFormulaCablata + " - " + FindResource("FormCablata" + uscita.NumFormulaCablata), cellFont));
                         }
                         else
                         {
                             c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase("NA", cellFont));
                         }
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.Unita, cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.Unita, cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.NumLinea.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.NumLinea.ToString(), cellFont));
                         Tabella1.AddCell(c1);
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.NumZona.ToString(), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.NumZona.ToString(), cellFont));
                         Tabella1.AddCell(c1);
                         // Prints the complex formula value followed by one generic resource text,
                         // the same for every row.
-                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(ing.Formula1 + " - " + FindResource("FormulaComplessa"), cellFont));
+                        c1 = new iTextSharp.text.Cell(new iTextSharp.text.Phrase(uscita.Formula1 + " - " + FindResource("FormulaComplessa"), cellFont));
                         Tabella1.AddCell(c1);
                     }
                     document.Add(Tabella1);
