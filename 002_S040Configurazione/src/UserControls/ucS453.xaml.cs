@@ -354,8 +354,7 @@ namespace S040Configurazione.UserControls
                          DurataT3.ActualWidth + ContatoreCT.ActualWidth - offset + 6;
                 Label1.Width = l1 < 0 ? 0 : l1;
                 // Spans the four wired formula columns and does not subtract the scroll offset.
-                var l2 = NumFormulaCablata.ActualWidth + Unita.ActualWidth + NumLinea.ActualWidth + NumZona.ActualWidth + 2;
-                Label2.Width = l2;
+                Label2.Width = NumFormulaCablata.ActualWidth + Unita.ActualWidth + NumLinea.ActualWidth + NumZona.ActualWidth + 2;
             }
             catch (Exception exc)
             {
