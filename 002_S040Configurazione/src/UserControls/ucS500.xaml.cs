@@ -163,7 +163,7 @@ namespace S040Configurazione.UserControls
                 this.dgrCanali.ItemsSource = scheda.Canali;
                 List<ComboBoxItem> ci = new List<ComboBoxItem>();
 
-                DataGridComboBoxColumn dcb = (DataGridComboBoxColumn)dgrCanali.Columns[(int)ucS500.Colonne.TipoSoglia];
+                DataGridComboBoxColumn colTipoSoglia = (DataGridComboBoxColumn)dgrCanali.Columns[(int)ucS500.Colonne.TipoSoglia];
                 ComboBoxItem cbi = new ComboBoxItem();
                 // Builds one item for each TipoSoglia value 0 and 1, labelled from the TipoSoglia0
                 // and TipoSoglia1 resources in the current language. The Tag carries the enum
@@ -175,7 +175,7 @@ namespace S040Configurazione.UserControls
                     cbi.Tag = (TipoSoglia)t;
                     ci.Add(cbi);
                 }
-                dcb.ItemsSource = ci;
+                colTipoSoglia.ItemsSource = ci;
             }
             catch (Exception err)
             {
@@ -334,10 +334,10 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                System.Windows.Controls.DataGridColumn testColunm = dgrCanali.CurrentCell.Column;
+                System.Windows.Controls.DataGridColumn currentColumn = dgrCanali.CurrentCell.Column;
                 // Column is null when there is no current cell, for example right after a rebind,
                 // and then nothing is done.
-                if (testColunm != null && aggiornaDS)
+                if (currentColumn != null && aggiornaDS)
                 {
                     // Commit keeps the pending edit, then cancel ensures no row is left in edit
                     // mode when ItemsSource is replaced.
@@ -369,8 +369,8 @@ namespace S040Configurazione.UserControls
                 writer.PageEvent = page;
                 document.Open();
 
-                Font fstd = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.NORMAL);
-                Font fbld = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.BOLD);
+                Font fontStandard = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.NORMAL);
+                Font fontBold = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.BOLD);
 
                 if (scheda.Canali.Count > 0)
                 {
@@ -385,32 +385,32 @@ namespace S040Configurazione.UserControls
                     table.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
                     Cell cell;
 
-                    cell = new Cell(new Phrase("Num.", fbld));
+                    cell = new Cell(new Phrase("Num.", fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("Abilitato").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("Abilitato").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("RitardoWarmup").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("RitardoWarmup").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("SogliaPreallarme").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("SogliaPreallarme").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("SogliaAllarme").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("SogliaAllarme").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("Titolazione").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("Titolazione").ToString(), fontBold));
                     table.AddCell(cell);
 
                     foreach (CanaleS500 c in scheda.Canali)
                     {
-                        cell = new Cell(new Phrase(c.NumCanale.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.NumCanale.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.Abilitato ? "X" : " ", fstd));
+                        cell = new Cell(new Phrase(c.Abilitato ? "X" : " ", fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.RitardoWarmup.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.RitardoWarmup.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.SogliaPreallarme.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.SogliaPreallarme.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.SogliaAllarme.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.SogliaAllarme.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.Titolazione, fstd));
+                        cell = new Cell(new Phrase(c.Titolazione, fontStandard));
                         table.AddCell(cell);
                     }
                     document.Add(table);
