@@ -220,9 +220,8 @@ namespace S040Configurazione.UserControls
                         {
                             // Ritardo warmup
                             TextBox tb = (TextBox)e.EditingElement;
-                            string r = tb.Text;
                             int v = 0;
-                            Int32.TryParse(r, out v);
+                            Int32.TryParse(tb.Text, out v);
                             if (v < 0)
                                 v = 0;
                             else if (v > 999)
@@ -243,12 +242,11 @@ namespace S040Configurazione.UserControls
                         {
                             // Soglia preallarme
                             TextBox tb = (TextBox)e.EditingElement;
-                            string p = tb.Text;
                             double v = 0;
                             // Parses with the current culture, so the decimal separator follows
                             // the language chosen in SelectCulture. Text that does not parse gives
                             // 0.
-                            double.TryParse(p, out v);
+                            double.TryParse(tb.Text, out v);
                             // Current thresholds are capped at 20 mA, and percent thresholds are
                             // clamped to 0-100.
                             if (l.TipoValoreSoglia == TipoSoglia.Corrente)
@@ -287,9 +285,8 @@ namespace S040Configurazione.UserControls
                         {
                             // Soglia allarme
                             TextBox tb = (TextBox)e.EditingElement;
-                            string p = tb.Text;
                             double v = 0;
-                            double.TryParse(p, out v);
+                            double.TryParse(tb.Text, out v);
                             if (l.TipoValoreSoglia == TipoSoglia.Corrente)
                             {
                                 if (v < 4.0)
@@ -362,7 +359,7 @@ namespace S040Configurazione.UserControls
             {
                 // Same text as the tab Title.
                 string outputTitle = FindResource("Canali").ToString() + " - 500 " + scheda.NomeScheda;
-                document = new Document(PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
+                document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage page = new pdfPage(outputTitle, this, true);
                 fs = new FileStream(path, FileMode.Create);
                 PdfWriter writer = PdfWriter.GetInstance(document, fs);
