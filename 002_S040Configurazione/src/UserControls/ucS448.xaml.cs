@@ -43,18 +43,18 @@ namespace S040Configurazione.UserControls
             // Labels are capped at 21 characters. The column index here must stay on the
             // Titolazione column of the XAML.
             style.Setters.Add(new Setter(TextBox.MaxLengthProperty, 21));
-            ((DataGridTextColumn)dgrLinee.Columns[2]).EditingElementStyle = style;
+            ((DataGridTextColumn)dgrLinee.Columns[(int)Colonne.Titolazione]).EditingElementStyle = style;
         }
 
         #region Implementazione delle interfacce
 
-        private delClosed cg;
+        private delClosed closeInitiated;
 
         public event delClosed CloseInitiated
         {
             add
             {
-                delClosed dgCurrent = cg;
+                delClosed dgCurrent = closeInitiated;
                 delClosed dg;
                 do
                 {
@@ -62,20 +62,20 @@ namespace S040Configurazione.UserControls
                     delClosed dgWanted = (delClosed)Delegate.Combine(dg, value);
                     // Lock-free add: if another thread swapped the delegate between the read and
                     // the exchange, the loop retries with the newer value, so no handler is lost.
-                    dgCurrent = Interlocked.CompareExchange(ref cg, dgWanted, dg);
+                    dgCurrent = Interlocked.CompareExchange(ref closeInitiated, dgWanted, dg);
                 }
                 while (dgCurrent != dg);
             }
             remove
             {
-                delClosed dgCurrent = cg;
+                delClosed dgCurrent = closeInitiated;
                 delClosed dg;
                 do
                 {
                     // Same retry loop as add, so a concurrent add or remove is never overwritten.
                     dg = dgCurrent;
                     delClosed dgWanted = (delClosed)Delegate.Remove(dg, value);
-                    dgCurrent = Interlocked.CompareExchange(ref cg, dgWanted, dg);
+                    dgCurrent = Interlocked.CompareExchange(ref closeInitiated, dgWanted, dg);
                 }
                 while (dgCurrent != dg);
             }
@@ -193,9 +193,9 @@ namespace S040Configurazione.UserControls
                 dgrLinee.ItemsSource = null;
                 dgrLinee.ItemsSource = scheda.Linee;
 
-                DataGridComboBoxColumn colType = ((DataGridComboBoxColumn)dgrLinee.Columns[3]);
+                DataGridComboBoxColumn colType = ((DataGridComboBoxColumn)dgrLinee.Columns[(int)Colonne.Tipo]);
                 ComboBoxItem cbi;
-                List<ComboBoxItem> lcbi = new List<ComboBoxItem>();
+                List<ComboBoxItem> items = new List<ComboBoxItem>();
                 // Items 0 to 4 map one-to-one to TipoLinea values. The resources TLinea0 to
                 // TLinea4 must exist, or FindResource throws and the error is logged.
                 for (int i = 0; i <= 4; i++)
@@ -203,10 +203,10 @@ namespace S040Configurazione.UserControls
                     cbi = new ComboBoxItem();
                     cbi.Content = FindResource("TLinea" + i).ToString();
                     cbi.Tag = (TipoLinea)i;
-                    lcbi.Add(cbi);
+                    items.Add(cbi);
 
                 }
-                colType.ItemsSource = lcbi;
+                colType.ItemsSource = items;
             }
             catch (Exception E)
             {
@@ -240,7 +240,7 @@ namespace S040Configurazione.UserControls
                             }
                             ((LineaS448)e.Row.Item).TLinea = ln.TLinea = (TipoLinea)(Convert.ToInt32(cb.SelectedValue.ToString() != "" ? cb.SelectedValue : "0"));
                         }
-                        ((LineaS448)e.Row.Item).Abilitata = ln.Abilitata = ((int)((LineaS448)e.Row.Item).TLinea != 0 && ((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NonUtilizzata);
+                        ((LineaS448)e.Row.Item).Abilitata = ln.Abilitata = (((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NA && ((LineaS448)e.Row.Item).TLinea != S040Configurazione.Classi.TipoLinea.NonUtilizzata);
                     }
                 }
                 // Every edit end, committed or cancelled, marks the board as unsaved.

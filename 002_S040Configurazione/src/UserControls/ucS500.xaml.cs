@@ -163,7 +163,7 @@ namespace S040Configurazione.UserControls
                 this.dgrCanali.ItemsSource = scheda.Canali;
                 List<ComboBoxItem> ci = new List<ComboBoxItem>();
 
-                DataGridComboBoxColumn dcb = (DataGridComboBoxColumn)dgrCanali.Columns[(int)ucS500.Colonne.TipoSoglia];
+                DataGridComboBoxColumn colTipoSoglia = (DataGridComboBoxColumn)dgrCanali.Columns[(int)ucS500.Colonne.TipoSoglia];
                 ComboBoxItem cbi = new ComboBoxItem();
                 // Builds one item for each TipoSoglia value 0 and 1, labelled from the TipoSoglia0
                 // and TipoSoglia1 resources in the current language. The Tag carries the enum
@@ -175,7 +175,7 @@ namespace S040Configurazione.UserControls
                     cbi.Tag = (TipoSoglia)t;
                     ci.Add(cbi);
                 }
-                dcb.ItemsSource = ci;
+                colTipoSoglia.ItemsSource = ci;
             }
             catch (Exception err)
             {
@@ -220,9 +220,8 @@ namespace S040Configurazione.UserControls
                         {
                             // Ritardo warmup
                             TextBox tb = (TextBox)e.EditingElement;
-                            string r = tb.Text;
                             int v = 0;
-                            Int32.TryParse(r, out v);
+                            Int32.TryParse(tb.Text, out v);
                             if (v < 0)
                                 v = 0;
                             else if (v > 999)
@@ -243,12 +242,11 @@ namespace S040Configurazione.UserControls
                         {
                             // Soglia preallarme
                             TextBox tb = (TextBox)e.EditingElement;
-                            string p = tb.Text;
                             double v = 0;
                             // Parses with the current culture, so the decimal separator follows
                             // the language chosen in SelectCulture. Text that does not parse gives
                             // 0.
-                            double.TryParse(p, out v);
+                            double.TryParse(tb.Text, out v);
                             // Current thresholds are capped at 20 mA, and percent thresholds are
                             // clamped to 0-100.
                             if (l.TipoValoreSoglia == TipoSoglia.Corrente)
@@ -287,9 +285,8 @@ namespace S040Configurazione.UserControls
                         {
                             // Soglia allarme
                             TextBox tb = (TextBox)e.EditingElement;
-                            string p = tb.Text;
                             double v = 0;
-                            double.TryParse(p, out v);
+                            double.TryParse(tb.Text, out v);
                             if (l.TipoValoreSoglia == TipoSoglia.Corrente)
                             {
                                 if (v < 4.0)
@@ -334,10 +331,10 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                System.Windows.Controls.DataGridColumn testColunm = dgrCanali.CurrentCell.Column;
+                System.Windows.Controls.DataGridColumn currentColumn = dgrCanali.CurrentCell.Column;
                 // Column is null when there is no current cell, for example right after a rebind,
                 // and then nothing is done.
-                if (testColunm != null && aggiornaDS)
+                if (currentColumn != null && aggiornaDS)
                 {
                     // Commit keeps the pending edit, then cancel ensures no row is left in edit
                     // mode when ItemsSource is replaced.
@@ -362,15 +359,15 @@ namespace S040Configurazione.UserControls
             {
                 // Same text as the tab Title.
                 string outputTitle = FindResource("Canali").ToString() + " - 500 " + scheda.NomeScheda;
-                document = new Document(PageSize.A4, (float)Globals.MLeft, (float)Globals.MRight, (float)Globals.MTopTab, (float)Globals.MBottom);
+                document = new Document(PageSize.A4, Globals.MLeft, Globals.MRight, Globals.MTopTab, Globals.MBottom);
                 pdfPage page = new pdfPage(outputTitle, this, true);
                 fs = new FileStream(path, FileMode.Create);
                 PdfWriter writer = PdfWriter.GetInstance(document, fs);
                 writer.PageEvent = page;
                 document.Open();
 
-                Font fstd = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.NORMAL);
-                Font fbld = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.BOLD);
+                Font fontStandard = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.NORMAL);
+                Font fontBold = FontFactory.GetFont(BaseFont.HELVETICA, 8, Font.BOLD);
 
                 if (scheda.Canali.Count > 0)
                 {
@@ -385,32 +382,32 @@ namespace S040Configurazione.UserControls
                     table.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
                     Cell cell;
 
-                    cell = new Cell(new Phrase("Num.", fbld));
+                    cell = new Cell(new Phrase("Num.", fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("Abilitato").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("Abilitato").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("RitardoWarmup").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("RitardoWarmup").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("SogliaPreallarme").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("SogliaPreallarme").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("SogliaAllarme").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("SogliaAllarme").ToString(), fontBold));
                     table.AddCell(cell);
-                    cell = new Cell(new Phrase(FindResource("Titolazione").ToString(), fbld));
+                    cell = new Cell(new Phrase(FindResource("Titolazione").ToString(), fontBold));
                     table.AddCell(cell);
 
                     foreach (CanaleS500 c in scheda.Canali)
                     {
-                        cell = new Cell(new Phrase(c.NumCanale.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.NumCanale.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.Abilitato ? "X" : " ", fstd));
+                        cell = new Cell(new Phrase(c.Abilitato ? "X" : " ", fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.RitardoWarmup.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.RitardoWarmup.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.SogliaPreallarme.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.SogliaPreallarme.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.SogliaAllarme.ToString(), fstd));
+                        cell = new Cell(new Phrase(c.SogliaAllarme.ToString(), fontStandard));
                         table.AddCell(cell);
-                        cell = new Cell(new Phrase(c.Titolazione, fstd));
+                        cell = new Cell(new Phrase(c.Titolazione, fontStandard));
                         table.AddCell(cell);
                     }
                     document.Add(table);
