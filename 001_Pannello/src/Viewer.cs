@@ -639,10 +639,10 @@ namespace Pannello
 
         private void ledOnToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -659,10 +659,10 @@ namespace Pannello
 
         private void ledOffToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -677,10 +677,10 @@ namespace Pannello
 
         private void changeAddressToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -725,10 +725,10 @@ namespace Pannello
 
         private void outputOnToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -743,10 +743,10 @@ namespace Pannello
 
         private void outputOffToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -773,10 +773,10 @@ namespace Pannello
 
         private void toolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -791,10 +791,10 @@ namespace Pannello
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -809,10 +809,10 @@ namespace Pannello
 
         private void toolStripMenuItem3_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -829,10 +829,10 @@ namespace Pannello
 
         private void toolStripMenuItem4_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -847,10 +847,10 @@ namespace Pannello
 
         private void toolStripMenuItem5_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -865,10 +865,10 @@ namespace Pannello
 
         private void toolStripMenuItem6_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
@@ -883,10 +883,10 @@ namespace Pannello
 
         private void toolStripMenuItem7_Click(object sender, EventArgs e)
         {
-            ToolStripItem mainMenu = sender as ToolStripItem;
-            if (mainMenu != null)
+            ToolStripItem menuItem = sender as ToolStripItem;
+            if (menuItem != null)
             {
-                ContextMenuStrip owner = mainMenu.Owner as ContextMenuStrip;
+                ContextMenuStrip owner = menuItem.Owner as ContextMenuStrip;
                 if (owner != null)
                 {
                     Control sourceControl = owner.SourceControl;
