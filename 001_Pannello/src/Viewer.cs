@@ -245,9 +245,9 @@ namespace Pannello
 
         private void CmdFlatClick(object sender, EventArgs e)
         {
-            Button Att = (Button)sender;
+            Button flatButton = (Button)sender;
 
-            int number = Convert.ToInt32(Att.Name.Substring(7));
+            int number = Convert.ToInt32(flatButton.Name.Substring(7));
 
             SendRequest(number);
 
