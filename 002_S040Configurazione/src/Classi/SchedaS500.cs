@@ -233,7 +233,7 @@ namespace S040Configurazione.Classi
         /// <summary>
         /// Returns null when no channel has that number.
         /// </summary>
-        public CanaleS500 GetCanaliFromNum(int numCanale)
+        public CanaleS500 GetCanaleFromNum(int numCanale)
         {
             foreach (CanaleS500 c in canali)
             {

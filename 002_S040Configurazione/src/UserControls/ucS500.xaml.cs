@@ -139,7 +139,7 @@ namespace S040Configurazione.UserControls
             // Assumes the channels are numbered 1 to 8.
             for (int i = 1; i <= 8; i++)
             {
-                CanaleS500 c = scheda.GetCanaliFromNum(i);
+                CanaleS500 c = scheda.GetCanaleFromNum(i);
                 if (c.TipoValoreSoglia == TipoSoglia.Percentuale)
                 {
                     // cambio da percentuale a corrente
@@ -187,7 +187,7 @@ namespace S040Configurazione.UserControls
         {
             try
             {
-                CanaleS500 l = scheda.GetCanaliFromNum(((CanaleS500)e.Row.Item).NumCanale);
+                CanaleS500 l = scheda.GetCanaleFromNum(((CanaleS500)e.Row.Item).NumCanale);
                 aggiornaDS = false;
                 switch (e.EditAction)
                 {
