@@ -1,5 +1,5 @@
 // Stand-in per la libreria del controllo a schede chiudibili (Wpf.TabControl), che qui non si puo' avere:
-// solo cio' che usa wndMain di 002_S040Configurazione.
+// solo cio' che usa wndMain di S040Configurazione.
 using System;
 
 namespace Wpf.Controls
