@@ -1533,7 +1533,6 @@ namespace S040Configurazione.Forms
                 {
                     SchedaS442 ss = ((SchedaS442)scheda);
                     lineaS442 = ss.GetLine(sName[0].Substring(1, sName[0].Length - 1));
-                    scheda = ss;
                     if (lineaS442.Abilitata)
                     {
                         ((MenuItem)menuAlbero.ContextMenu.Items[0]).Header = FindResource("DisabilitaLinea").ToString();
@@ -1549,7 +1548,6 @@ namespace S040Configurazione.Forms
                 {
                     SchedaS441 ss = ((SchedaS441)scheda);
                     lineaS441 = ss.GetLine(sName[0].Substring(1, sName[0].Length - 1));
-                    scheda = ss;
                     if (lineaS441.Abilitata)
                     {
                         ((MenuItem)menuAlbero.ContextMenu.Items[0]).Header = FindResource("DisabilitaLinea").ToString();
